@@ -1,0 +1,64 @@
+namespace CreateLogFiles
+{
+    using System;
+    using System.IO;
+
+    /// <summary>
+    /// Writes timestamped lines to one text file per day under the user's roaming application data
+    /// folder, in a TerminLogs subfolder.
+    /// </summary>
+    public class CreateLogFiles
+    {
+        private static readonly object logLock = new object();
+        private string sLogFormat;
+        private string sErrorTime;
+        private string logPathName;
+
+        public CreateLogFiles()
+        {
+            logPathName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TerminLogs\\");
+            
+            if (!Directory.Exists(logPathName))
+            {
+                Directory.CreateDirectory(logPathName);
+            }
+
+            // The file date is fixed when the object is built, so an instance kept past midnight
+            // keeps writing to the earlier day's file.
+            sLogFormat = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToLongTimeString().ToString() + " ==> ";
+
+            sErrorTime = DateTime.Now.ToString("yyyyMMdd");
+        }
+
+        /// <summary>
+        /// This function create log file to text file to save whole error
+        /// </summary>
+        public void LogMessage(string sErrMsg)
+        {
+           
+            try
+            {
+                // Nothing is written unless info logging or advanced logging is on; both flags are
+                // read on every call.
+                if (!OutlookPlugin.ThisAddIn.reg_loginfo && !OutlookPlugin.ThisAddIn.reg_advancedlogging) return;
+
+                sLogFormat = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToString("HH:mm:ss.fff") + " ==> ";
+
+                // The lock is static, so all instances share it and lines written from different
+                // threads do not interleave within the same file.
+                lock (logLock)
+                {
+                    StreamWriter sw = new StreamWriter(logPathName + "TerminLog_" + sErrorTime + ".txt", true);
+                    sw.WriteLine(sLogFormat + sErrMsg);
+                    sw.Flush();
+                    sw.Close();
+                }
+            }
+            catch
+            {
+                
+            }
+
+        }
+    }
+}
