@@ -110,6 +110,9 @@ namespace OutlookPlugin
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup group1;
         private Microsoft.Office.Tools.Ribbon.RibbonTab tab2;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup group2;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnlanveriaSetting;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSettingAppointment;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSetting;
     }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -3,7 +3,6 @@ using Microsoft.Office.Tools.Outlook;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using OutlookPlugin.Forms;
 using OutlookPlugin.Framework;
 using OutlookPlugin.Framework.BL;
 using OutlookPlugin.Framework.UL.Responses;

@@ -2,7 +2,7 @@ namespace CalendarSync.Framework.UL
 {
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.1.0.0")]
-    internal sealed class Store : global::System.Configuration.ApplicationSettingsBase
+    internal sealed class Store : global::System.Configuration.ApplicationSettingsBase, global::OutlookPlugin.MPropertyAsStringSettable
     {
 
         private static Store defaultInstance = ((Store)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Store())));

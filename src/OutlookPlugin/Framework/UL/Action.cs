@@ -10,7 +10,6 @@ using log4net;
 using log4net.Config;
 using log4net.Repository.Hierarchy;
 using OutlookPlugin.Framework.BL;
-using OutlookPlugin.Framework.UL.Requests;
 using OutlookPlugin.Framework.UL.Responses;
 using Rest;
 using Newtonsoft.Json;
