@@ -23,8 +23,8 @@ namespace CreateLogFiles
                 Directory.CreateDirectory(logPathName);
             }
 
-            // The file date is fixed when the object is built, so an instance kept past midnight
-            // keeps writing to the earlier day's file.
+            // The file date is taken again for every line (LogMessage), so an instance kept past
+            // midnight writes to the new day's file.
             sLogFormat = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToLongTimeString().ToString() + " ==> ";
 
             sErrorTime = DateTime.Now.ToString("yyyyMMdd");
@@ -48,6 +48,7 @@ namespace CreateLogFiles
                 // threads do not interleave within the same file.
                 lock (logLock)
                 {
+                    sErrorTime = DateTime.Now.ToString("yyyyMMdd");
                     StreamWriter sw = new StreamWriter(logPathName + "TerminLog_" + sErrorTime + ".txt", true);
                     sw.WriteLine(sLogFormat + sErrMsg);
                     sw.Flush();

@@ -62,7 +62,12 @@ namespace Rest
      }
      public class Urls
      {
-         public const string baseUrl = "https://www.booking-service.example/api/";
+         /// <summary>
+         /// The service's site; the environment variable LANVERIA_SERVICE_URL points the add-in
+         /// at another one, for example a stand-in on this machine.
+         /// </summary>
+         public static readonly string serviceUrl = Environment.GetEnvironmentVariable("LANVERIA_SERVICE_URL") ?? "https://www.booking-service.example/";
+         public static readonly string baseUrl = serviceUrl + "api/";
         
          public static string calendar = baseUrl + "calendar";
 
@@ -78,7 +83,7 @@ namespace Rest
          public static string synckeystransactionsbaseurl = baseUrl + "synckeystransactions";
          public static string synckeystransactions = synckeystransactionsbaseurl + "?id=@externalid";
 
-         public static string syncoutlookpluginversionurl = "https://www.booking-service.example/syncoutlookpluginversion.json";
+         public static string syncoutlookpluginversionurl = serviceUrl + "syncoutlookpluginversion.json";
      }
      class RestApi
     {

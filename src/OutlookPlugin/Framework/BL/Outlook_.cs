@@ -414,7 +414,7 @@ namespace OutlookPlugin.Framework.BL
                                 runOnlyOnce = false;
                             }
                         }
-                        Marshal.ReleaseComObject(objItem);
+                        if (Marshal.IsComObject(objItem)) Marshal.ReleaseComObject(objItem);
                         objItem = items.GetNext();
                     }
                 } while (objItem != null & runOnlyOnce);
@@ -640,14 +640,14 @@ namespace OutlookPlugin.Framework.BL
                 if (p != null)
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:p (reccurence pattern)"))}");
-                    Marshal.ReleaseComObject(p);
+                    if (Marshal.IsComObject(p)) Marshal.ReleaseComObject(p);
                     p = null;
                 }
 
                 if (apptItem != null)
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:apptItem"))}");
-                    Marshal.ReleaseComObject(apptItem);
+                    if (Marshal.IsComObject(apptItem)) Marshal.ReleaseComObject(apptItem);
                     apptItem = null;
                 }
 
@@ -817,14 +817,14 @@ namespace OutlookPlugin.Framework.BL
                                         Add = true;
                                         objOutlookAppointment.Delete();
                                     }
-                                    Marshal.ReleaseComObject(parentItem);
+                                    if (parentItem != null && Marshal.IsComObject(parentItem)) Marshal.ReleaseComObject(parentItem);
                                     parentItem = null;
-                                    Marshal.ReleaseComObject(item);
+                                    if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                                     // The method stops after the first matching occurrence.
                                     return;
                                 }
                             }
-                            Marshal.ReleaseComObject(item);
+                            if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                             item = restrictedItems.GetNext();
                         }
                     } while (item != null && ExceptionFoundInOL <= 100);
@@ -842,14 +842,14 @@ namespace OutlookPlugin.Framework.BL
                 if (item != null)
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:item"))}");
-                    Marshal.ReleaseComObject(item);
+                    if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                     item = null;
                 }
 
                 if (objOutlookAppointment != null)
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:appItem"))}");
-                    Marshal.ReleaseComObject(objOutlookAppointment);
+                    if (Marshal.IsComObject(objOutlookAppointment)) Marshal.ReleaseComObject(objOutlookAppointment);
                     objOutlookAppointment = null;
                 }
 
@@ -1245,15 +1245,15 @@ namespace OutlookPlugin.Framework.BL
                         catch (System.Exception ex) { }
                     }
                     if (folder != null)
-                        Marshal.ReleaseComObject(folder);
+                        if (Marshal.IsComObject(folder)) Marshal.ReleaseComObject(folder);
                     return info;
                 }
                 finally
                 {
                     if (folder != null)
-                        Marshal.ReleaseComObject(folder);
+                        if (Marshal.IsComObject(folder)) Marshal.ReleaseComObject(folder);
                     if (ns != null)
-                        Marshal.ReleaseComObject(ns);
+                        if (Marshal.IsComObject(ns)) Marshal.ReleaseComObject(ns);
                     session.ReleaseComObject();
                 }
             }
@@ -1296,6 +1296,8 @@ namespace OutlookPlugin.Framework.BL
             if (objAppointment != null)
             {
                 Globals.ThisAddIn.Log.LogMessage(string.Format("DeleteItem for lanveRiaAppt.ExternalID ={0}", lanveRiaApp.ExternalID));
+                // Add is set before Outlook sees the change made by this sync.
+                Add = true;
                 objAppointment.Delete();
             }
             else
@@ -1532,7 +1534,7 @@ namespace OutlookPlugin.Framework.BL
             {
                 if (app != null)
                 {
-                    Marshal.ReleaseComObject(app);
+                    if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
                     app = null;
                 }
             }
@@ -1697,7 +1699,7 @@ namespace OutlookPlugin.Framework.BL
             finally
             {
                 if (apoItem != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(apoItem);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(apoItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(apoItem);
             }
         }
         #endregion

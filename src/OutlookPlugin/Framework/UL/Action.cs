@@ -61,7 +61,10 @@ namespace OutlookPlugin.Framework.UL
             // The service returns a bare JSON array. Wrapping it in an object under "lanveRia" lets
             // it deserialize into the wrapper type.
             json = "{\r\n                \"lanveRia\":" + json + "}";
-            return JsonConvert.DeserializeObject<OutlookPlugin.Framework.UL.Responses.lanveRiaCalender>(json);
+            OutlookPlugin.Framework.UL.Responses.lanveRiaCalender calendars = JsonConvert.DeserializeObject<OutlookPlugin.Framework.UL.Responses.lanveRiaCalender>(json);
+            // The service answered with the account's calendars, so it accepted the key pair.
+            Framework.BL.Common.Token = calendars != null;
+            return calendars;
         }
 
         public static string UploadMappedCalenders(OutlookPlugin.Framework.UL.Responses.lanveRiaCalender Result, ProgressBar oPbar, System.Data.DataTable tbl_)
@@ -218,22 +221,22 @@ namespace OutlookPlugin.Framework.UL
             try
             {
                 // Escaped "\r" and "\n" sequences are turned into real line breaks first; the
-                // searches for "\r\n" below depend on this.
+                // searches for Environment.NewLine below depend on this.
                 recurrencerule = recurrencerule.Replace("\\r", "\r").Replace("\\n", "\n");
                 val_ = "DTSTART";
                 if (recurrencerule.Contains(val_))
                 {
                     iReturnPos = recurrencerule.IndexOf(val_) + val_.Length + 1;
-                    // DTSTART and DTEND need a following CRLF. Without one, Substring throws and
-                    // the catch returns the value gathered so far, which is still empty at this
-                    // point.
-                    rsvar.Add(val_, recurrencerule.Substring(iReturnPos, recurrencerule.IndexOf("\r\n", iReturnPos) - iReturnPos));
+                    // DTSTART and DTEND need a following Environment.NewLine, the line break that
+                    // GetAppointment builds the rule with. Without one, Substring throws and the
+                    // catch returns the value gathered so far, which is still empty at this point.
+                    rsvar.Add(val_, recurrencerule.Substring(iReturnPos, recurrencerule.IndexOf(Environment.NewLine, iReturnPos) - iReturnPos));
                 }
                 val_ = "DTEND";
                 if (recurrencerule.Contains(val_))
                 {
                     iReturnPos = recurrencerule.IndexOf(val_) + val_.Length + 1;
-                    rsvar.Add(val_, recurrencerule.Substring(iReturnPos, recurrencerule.IndexOf("\r\n", iReturnPos) - iReturnPos));
+                    rsvar.Add(val_, recurrencerule.Substring(iReturnPos, recurrencerule.IndexOf(Environment.NewLine, iReturnPos) - iReturnPos));
                 }
                 val_ = "RRULE";
                 if (recurrencerule.Contains(val_))
