@@ -20,7 +20,7 @@ using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Outlook;
 using Microsoft.Office.Tools.Ribbon;
 
-namespace Host
+namespace HostExample
 {
     public class OutlookHost : IServiceProvider
     {

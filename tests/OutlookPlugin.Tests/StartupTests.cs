@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+namespace OutlookPlugin.Tests
+{
+    public class StartupTests
+    {
+        [Fact]
+        public void StartupLabelsTheRibbonButtonsFromTheServersChangelog()
+        {
+            ThisAddIn addIn = TestEnvironment.AddIn;
+
+            foreach (var button in new[] { Globals.Ribbons.Ribbon.btnlanveriaSetting, Globals.Ribbons.Ribbon.btnSettingAppointment })
+            {
+                Assert.Equal("lanveRia" + Environment.NewLine + "V 1.0.0.0 (current update 1.1.0.0)", button.Label);
+                Assert.StartsWith("Bitte downloaden und installieren Sie die neueste Version", button.SuperTip);
+                Assert.NotNull(button.Image);
+            }
+            Assert.Equal("lanveRia GmbH", ThisAddIn.Company);
+        }
+
+        [Fact]
+        public void QuitStopsTheWorkerAndTheFolderMonitors()
+        {
+            TestEnvironment.Configure();
+            TestEnvironment.AddIn.Write("intervaltimer", "0");
+            TestEnvironment.AddIn.InitRegistry();
+            int start = TestEnvironment.LogText().Length;
+            TestEnvironment.AddIn.SyncServerToOutlook_Thread();
+            TestEnvironment.Wait(() => TestEnvironment.LogText().Substring(start).Contains("Wokeup after..."));
+
+            TestEnvironment.Host.Execute("quit");
+
+            string log = TestEnvironment.LogText().Substring(start);
+            Assert.Contains("Outlook closing", log);
+            int canceled = log.IndexOf("lanveRiaScheduler Thread canceled");
+            Assert.InRange(canceled, 0, log.IndexOf("Outlook closed now"));
+            Assert.Empty(ThisAddIn._outlookMonitoredFolders);
+        }
+
+        [Fact]
+        public void ALogKeptPastMidnightWritesIntoTheNewDaysFile()
+        {
+            TestEnvironment.Reset();
+            CreateLogFiles.CreateLogFiles log = new CreateLogFiles.CreateLogFiles();
+            typeof(CreateLogFiles.CreateLogFiles).GetField("sErrorTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(log, DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
+            string line = "line " + Guid.NewGuid();
+
+            log.LogMessage(line);
+
+            Assert.Contains(line, TestEnvironment.LogText());
+        }
+    }
+}
