@@ -183,6 +183,14 @@ namespace BookingService
         {
             string id = form["appointmentid"];
             Booking booking = bookings.FirstOrDefault(b => b["ExternalID"] == id && b["SyncStatus"] != "D");
+            // An occurrence of a series is named "<series>_<original start, yyyyMMddTHHmmssZ>".
+            Booking series = id.Length > 17 && id[id.Length - 17] == '_' ? bookings.FirstOrDefault(b => b["ExternalID"] == id.Substring(0, id.Length - 17) && b["SyncStatus"] != "D") : null;
+            if (method == "DELETE" && booking == null && series != null)
+            {
+                // Deleting an occurrence that has no exception yet makes a deleted one.
+                booking = new Booking { Data = new JObject { { "ID", (++nextId).ToString() }, { "ExternalID", id }, { "CalendarID", series.Data["CalendarID"] }, { "RecurrenceParentID", Number(series["ID"]) }, { "RecurrenceID", id.Substring(id.Length - 16) } } };
+                bookings.Add(booking);
+            }
             if (method == "POST" && booking != null)
             {
                 Answer(response, 400, "", string.Format("Appointment with the ID {0} already exists! Use PUT verb to update an existing appointment.", id));

@@ -29,6 +29,9 @@ namespace OutlookPlugin.Tests
     {
         public const string SubKey = @"Software\lanveRia\SyncOutlookPlugin";
         public static readonly JObject Seed;
+        // Test code names the service by this, not by Rest.Urls: the runtime may set up Rest.Urls
+        // as soon as a method naming it is compiled, before the address setting below is made.
+        public static readonly string ServiceUrl;
         public static readonly BookingServer Service;
         public static readonly OutlookHost Host;
 
@@ -40,7 +43,8 @@ namespace OutlookPlugin.Tests
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            Environment.SetEnvironmentVariable("LANVERIA_SERVICE_URL", "http://127.0.0.1:" + port + "/");
+            ServiceUrl = "http://127.0.0.1:" + port + "/";
+            Environment.SetEnvironmentVariable("LANVERIA_SERVICE_URL", ServiceUrl);
             Service = new BookingServer(seedFile);
             Service.Start(port);
             Registry.CurrentUser.DeleteSubKeyTree(SubKey, false);
@@ -91,7 +95,7 @@ namespace OutlookPlugin.Tests
             AddIn.InitRegistry();
             Outlook_.getCalFolderName(true);
             AddIn.FolderMonitor(true);
-            AddIn.Result = OutlookPlugin.Framework.UL.Action.GetAllCalendersIDs(Rest.Urls.calendar, ThisAddIn.reg_publickey, ThisAddIn.reg_privatekey);
+            AddIn.Result = OutlookPlugin.Framework.UL.Action.GetAllCalendersIDs(ServiceUrl + "api/calendar", ThisAddIn.reg_publickey, ThisAddIn.reg_privatekey);
         }
 
         /// <summary>Runs the add-in's sync worker, at an interval of 0 minutes, until done holds.</summary>
@@ -138,7 +142,7 @@ namespace OutlookPlugin.Tests
                 web.Headers.Add("publickey", (string)Seed["publickey"]);
                 web.Headers.Add("salt", salt);
                 web.Headers.Add("signature", Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(salt))));
-                string url = Rest.Urls.serviceUrl + path;
+                string url = ServiceUrl + path;
                 return fields == null ? web.DownloadString(url) : Encoding.UTF8.GetString(web.UploadValues(url, method, fields));
             }
         }
