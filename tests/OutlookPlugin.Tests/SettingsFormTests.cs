@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using OutlookPlugin.Framework.BL;
@@ -51,7 +51,7 @@ namespace OutlookPlugin.Tests
         {
             Reset();
             bool modal = false;
-            Timer timer = new Timer { Interval = 100 };
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
                 frmSetting open = System.Windows.Forms.Application.OpenForms.OfType<frmSetting>().FirstOrDefault();
@@ -152,17 +152,18 @@ namespace OutlookPlugin.Tests
             Reset();
             TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
             proxy.Start();
-            Task<string> request = Task.Run(() =>
+            string request = null;
+            Thread proxying = new Thread(() =>
             {
                 using (TcpClient client = proxy.AcceptTcpClient())
                 using (StreamReader reader = new StreamReader(client.GetStream()))
                 {
-                    string line = reader.ReadLine();
+                    request = reader.ReadLine();
                     byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 502 Bad Gateway\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
                     client.GetStream().Write(answer, 0, answer.Length);
-                    return line;
                 }
             });
+            proxying.Start();
             using (frmProxySettings form = new frmProxySettings())
             {
                 form.Show();
@@ -177,8 +178,8 @@ namespace OutlookPlugin.Tests
             // Requests to this machine never take a proxy, so the service is named by a host name here.
             OutlookPlugin.Framework.UL.Action.GetAllCalendersIDs("http://booking-service.test/api/calendar", (string)Seed["publickey"], (string)Seed["privatekey"]);
 
-            Assert.True(request.Wait(10000));
-            Assert.Equal("GET http://booking-service.test/api/calendar HTTP/1.1", request.Result);
+            Assert.True(proxying.Join(10000));
+            Assert.Equal("GET http://booking-service.test/api/calendar HTTP/1.1", request);
             proxy.Stop();
             Reset();
         }
