@@ -121,7 +121,7 @@ namespace BookingService
             }
             if (!Signed(request))
             {
-                response.StatusCode = 401;
+                Answer(response, 401, "", "The keys were refused.");
                 return;
             }
             switch (request.HttpMethod + " " + path)

@@ -38,7 +38,7 @@ namespace OutlookPlugin.Tests
             Control<Button>(form, "btnLoadCalendars").PerformClick();
             DataRow praxis = Mapping(form).Single(r => (string)r["olcalname"] == "Praxis");
             praxis["destcalendarcombo"] = "Praxis Dr. Muster";
-            praxis["enabled"] = "True";
+            praxis["enabled"] = true;
         }
 
         private static DataRow[] Mapping(frmSetting form)
@@ -84,7 +84,7 @@ namespace OutlookPlugin.Tests
             Assert.Equal("True", AddIn.Read("chknodetails"));
             Assert.Equal(7, ThisAddIn.reg_intervaltimer);
             DataRow saved = Common.GetMappedData().Rows.Cast<DataRow>().Single(r => (string)r["folderentryid"] == Praxis.EntryID);
-            Assert.Equal(new object[] { "Praxis", "11", "Praxis Dr. Muster", "True" }, new[] { saved["olcalname"], saved["entryid"], saved["destcalendarcombo"], saved["enabled"] });
+            Assert.Equal(new[] { "Praxis", "11", "Praxis Dr. Muster", "True" }, new[] { saved["olcalname"], saved["entryid"], saved["destcalendarcombo"], saved["enabled"] }.Select(v => v.ToString()));
             Assert.Equal(Praxis.EntryID, ThisAddIn._outlookMonitoredFolders.Single()._folder.EntryID);
             using (frmSetting form = Open())
             {
@@ -94,7 +94,7 @@ namespace OutlookPlugin.Tests
                 Assert.False(Control<CheckBox>(form, "chkSendEmail").Checked);
                 DataGridViewRow praxis = Control<DataGridView>(form, "dgvMapping").Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "Praxis");
                 Assert.Equal("Praxis Dr. Muster", praxis.Cells[1].Value);
-                Assert.Equal("True", praxis.Cells[2].Value);
+                Assert.True((bool)praxis.Cells[2].Value);
             }
         }
 

@@ -88,9 +88,9 @@ namespace OutlookPlugin.Tests
             AddIn.Write("privatekey", (string)Seed["privatekey"]);
             DataTable mapping = new DataTable();
             foreach (string column in new[] { "olcalname", "folderentryid", "entryid", "destcalendarcombo", "enabled", "exchangestoretype" })
-                mapping.Columns.Add(column);
-            mapping.Rows.Add("Praxis", Praxis.EntryID, "11", "Praxis Dr. Muster", "True", "3 olNotExchange");
-            mapping.Rows.Add("Labor", Labor.EntryID, "12", "Labor", "False", "3 olNotExchange");
+                mapping.Columns.Add(column, column == "enabled" ? typeof(bool) : typeof(string));
+            mapping.Rows.Add("Praxis", Praxis.EntryID, "11", "Praxis Dr. Muster", true, "3 olNotExchange");
+            mapping.Rows.Add("Labor", Labor.EntryID, "12", "Labor", false, "3 olNotExchange");
             AddIn.Write("data", JsonConvert.SerializeObject(mapping));
             AddIn.InitRegistry();
             Outlook_.getCalFolderName(true);

@@ -79,8 +79,9 @@ namespace OutlookPlugin.Framework.UL
         {
             DataTable saved = Common.GetMappedData();
             DataTable table = new DataTable("mapping");
+            // enabled is a bool: the grid's check box shows only a bool as checked; it reads "True"/"False".
             foreach (string column in new[] { "olcalname", "folderentryid", "entryid", "destcalendarcombo", "enabled", "exchangestoretype" })
-                table.Columns.Add(column, typeof(string));
+                table.Columns.Add(column, column == "enabled" ? typeof(bool) : typeof(string));
             Outlook.MAPIFolder calendar = Globals.ThisAddIn.Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderCalendar);
             foreach (Outlook.MAPIFolder folder in new[] { calendar }.Concat(calendar.Folders.Cast<Outlook.MAPIFolder>()))
             {
@@ -89,7 +90,7 @@ namespace OutlookPlugin.Framework.UL
                 foreach (DataRow row in rows)
                     table.Rows.Add(folder.Name, folder.EntryID, row["entryid"], row["destcalendarcombo"], row["enabled"], storeType);
                 if (rows.Length == 0)
-                    table.Rows.Add(folder.Name, folder.EntryID, "", "", "False", storeType);
+                    table.Rows.Add(folder.Name, folder.EntryID, "", "", false, storeType);
             }
             return table;
         }
@@ -394,10 +395,8 @@ namespace OutlookPlugin.Framework.UL
             // colEnabled
             // 
             this.colEnabled.DataPropertyName = "enabled";
-            this.colEnabled.FalseValue = "False";
             this.colEnabled.HeaderText = "Synchronisieren";
             this.colEnabled.Name = "colEnabled";
-            this.colEnabled.TrueValue = "True";
             this.colEnabled.Width = 100;
             // 
             // dgvMapping
