@@ -45,6 +45,8 @@ namespace HostExample
             OutlookHost host = new OutlookHost(args);
             host.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OutlookPlugin.dll"));
             Console.WriteLine("Outlook runs with the calendars: " + string.Join(", ", new[] { host.Calendar }.Concat(host.Calendar.Folders).Select(f => f.Name)));
+            foreach (RibbonButton button in host.Buttons())
+                Console.WriteLine("ribbon button {0}: \"{1}\" {2}", button.Name, button.Label.Replace(Environment.NewLine, " / "), button.SuperTip);
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -86,7 +88,7 @@ namespace HostExample
             switch (words[0].ToLower())
             {
                 case "click":
-                    Button(args[0]).PerformClick();
+                    Buttons().First(b => b.Name == args[0]).PerformClick();
                     return "clicked " + args[0];
                 case "add":
                     AppointmentItem added = (AppointmentItem)Folder(args[0]).Items.Add(OlItemType.olAppointmentItem);
@@ -135,10 +137,10 @@ namespace HostExample
             }
         }
 
-        private RibbonButton Button(string name)
+        private IEnumerable<RibbonButton> Buttons()
         {
             IEnumerable<RibbonControl> controls = Factory.GetRibbonFactory().Ribbons.SelectMany(r => r.Tabs.SelectMany(t => t.Groups).Concat(new[] { r.OfficeMenu })).SelectMany(g => g.Items);
-            return controls.OfType<RibbonButton>().First(b => b.Name == name);
+            return controls.OfType<RibbonButton>();
         }
 
         private MAPIFolder Folder(string name)

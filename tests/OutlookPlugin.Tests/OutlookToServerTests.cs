@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
 using Microsoft.Office.Interop.Outlook;
@@ -73,6 +74,11 @@ namespace OutlookPlugin.Tests
 
             Host.Execute("change Praxis; Anna Schmidt, 0341 123456; Anna Schmidt (neu)");
             Assert.Equal("Anna Schmidt (neu)", (string)Booking("lanveria-1001")["SummaryCalDav"]);
+
+            Request("DELETE", "api/appointmentsync", new NameValueCollection { { "appointmentid", "lanveria-1001" } });
+            int start = LogText().Length;
+            RunWorker(() => Find(Praxis, "Anna Schmidt (neu)") == null);
+            Assert.DoesNotContain("API calling for Action  DELETE", LogText().Substring(start));
         }
 
         private static AppointmentItem Series(string subject, Action<RecurrencePattern> pattern)
