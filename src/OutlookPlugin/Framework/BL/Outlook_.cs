@@ -637,17 +637,17 @@ namespace OutlookPlugin.Framework.BL
             }
             finally
             {
-                if (p != null)
+                if (p != null && Marshal.IsComObject(p))
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:p (reccurence pattern)"))}");
-                    if (Marshal.IsComObject(p)) Marshal.ReleaseComObject(p);
+                    Marshal.ReleaseComObject(p);
                     p = null;
                 }
 
-                if (apptItem != null)
+                if (apptItem != null && Marshal.IsComObject(apptItem))
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:apptItem"))}");
-                    if (Marshal.IsComObject(apptItem)) Marshal.ReleaseComObject(apptItem);
+                    Marshal.ReleaseComObject(apptItem);
                     apptItem = null;
                 }
 
@@ -839,17 +839,17 @@ namespace OutlookPlugin.Framework.BL
             }
             finally
             {
-                if (item != null)
+                if (item != null && Marshal.IsComObject(item))
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:item"))}");
-                    if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
+                    Marshal.ReleaseComObject(item);
                     item = null;
                 }
 
-                if (objOutlookAppointment != null)
+                if (objOutlookAppointment != null && Marshal.IsComObject(objOutlookAppointment))
                 {
                     Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:appItem"))}");
-                    if (Marshal.IsComObject(objOutlookAppointment)) Marshal.ReleaseComObject(objOutlookAppointment);
+                    Marshal.ReleaseComObject(objOutlookAppointment);
                     objOutlookAppointment = null;
                 }
 
@@ -1244,16 +1244,16 @@ namespace OutlookPlugin.Framework.BL
                         }
                         catch (System.Exception ex) { }
                     }
-                    if (folder != null)
-                        if (Marshal.IsComObject(folder)) Marshal.ReleaseComObject(folder);
+                    if (folder != null && Marshal.IsComObject(folder))
+                        Marshal.ReleaseComObject(folder);
                     return info;
                 }
                 finally
                 {
-                    if (folder != null)
-                        if (Marshal.IsComObject(folder)) Marshal.ReleaseComObject(folder);
-                    if (ns != null)
-                        if (Marshal.IsComObject(ns)) Marshal.ReleaseComObject(ns);
+                    if (folder != null && Marshal.IsComObject(folder))
+                        Marshal.ReleaseComObject(folder);
+                    if (ns != null && Marshal.IsComObject(ns))
+                        Marshal.ReleaseComObject(ns);
                     session.ReleaseComObject();
                 }
             }
@@ -1532,9 +1532,9 @@ namespace OutlookPlugin.Framework.BL
             }
             finally
             {
-                if (app != null)
+                if (app != null && Marshal.IsComObject(app))
                 {
-                    if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
+                    Marshal.ReleaseComObject(app);
                     app = null;
                 }
             }
@@ -1698,8 +1698,8 @@ namespace OutlookPlugin.Framework.BL
             }
             finally
             {
-                if (apoItem != null)
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(apoItem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(apoItem);
+                if (apoItem != null && System.Runtime.InteropServices.Marshal.IsComObject(apoItem))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(apoItem);
             }
         }
         #endregion
