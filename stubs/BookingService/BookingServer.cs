@@ -29,7 +29,7 @@ namespace BookingService
             { "location", "Location" }, { "recurrencerule", "RecurrenceRule" },
             { "recurrenceparentid", "RecurrenceParentID" }, { "recurrenceid", "RecurrenceID" }, { "status", "Status" },
         };
-        private static readonly string[] Numbers = { "CalendarID", "RecurrenceParentID", "AppCapacity" };
+        private static readonly string[] Numbers = { "CalendarID", "RecurrenceParentID" };
 
         private readonly object sync = new object();
         private readonly string seedFile;
@@ -225,13 +225,8 @@ namespace BookingService
         {
             return new JObject
             {
-                { "ID", transactions.Count + 1 }, { "AppID", Number(form["appointmentid"]) }, { "ExternalID", form["externalid"] },
-                { "TimeStamp", DateTime.Now }, { "CustomerID", 0 }, { "AppCalendarID", Number(form["appcalendarid"]) },
-                { "StartDateTime", form["start"] }, { "StartDateTimeUTC", form["startutc"] },
-                { "EndDateTime", form["end"] }, { "EndDateTimeUTC", form["endutc"] },
-                { "SyncKey", Number(form["synckey"]) }, { "SyncDirectionIsFromET", form["syncdirectionisfromet"] == "1" },
-                { "RecurrenceRule", form["recurrencerule"] }, { "RecurrenceParentID", Number(form["recurrenceparentid"]) },
-                { "RecurrenceID", form["recurrenceid"] },
+                { "ExternalID", form["externalid"] }, { "AppCalendarID", Number(form["appcalendarid"]) },
+                { "StartDateTimeUTC", form["startutc"] }, { "EndDateTimeUTC", form["endutc"] }, { "TimeStamp", DateTime.Now },
             };
         }
 

@@ -16,16 +16,16 @@ namespace Microsoft.Office.Interop.Outlook
 {
     public enum OlItemType { olAppointmentItem }
     public enum OlDefaultFolders { olFolderCalendar, olFolderDeletedItems }
-    public enum OlExchangeStoreType { olPrimaryExchangeMailbox, olExchangeMailbox, olExchangePublicFolder, olNotExchange }
-    public enum OlBusyStatus { olFree, olTentative, olBusy, olOutOfOffice }
-    public enum OlSensitivity { olNormal, olPersonal, olPrivate, olConfidential }
+    public enum OlExchangeStoreType { olNotExchange = 3 }
+    public enum OlBusyStatus { olFree = 0, olBusy = 2 }
+    public enum OlSensitivity { olNormal = 0, olPrivate = 2 }
     public enum OlRecurrenceState { olApptNotRecurring, olApptMaster, olApptOccurrence, olApptException }
     public enum OlRecurrenceType { olRecursDaily, olRecursWeekly, olRecursMonthly, olRecursMonthNth, olRecursYearly, olRecursYearNth }
     [Flags]
     public enum OlDaysOfWeek { olSunday = 1, olMonday = 2, olTuesday = 4, olWednesday = 8, olThursday = 16, olFriday = 32, olSaturday = 64 }
     public enum OlUserPropertyType { olText }
     public enum OlMeetingStatus { olNonMeeting }
-    public enum OlResponseStatus { olResponseNone }
+    public enum OlResponseStatus { }
 
     public delegate void ApplicationEvents_11_QuitEventHandler();
     public delegate void ItemsEvents_ItemAddEventHandler(object Item);
@@ -195,9 +195,7 @@ namespace Microsoft.Office.Interop.Outlook
             this.owner = owner;
         }
 
-        public int Count { get { return list.Count; } }
-
-        public MAPIFolder Add(string Name, object Type = null)
+        public MAPIFolder Add(string Name)
         {
             MAPIFolder folder = new Folder(owner.Session, owner.Store, owner, Name);
             list.Add(folder);
@@ -256,7 +254,7 @@ namespace Microsoft.Office.Interop.Outlook
             return new AppointmentItem(folder);
         }
 
-        public void Sort(string Property, object Descending = null)
+        public void Sort(string Property)
         {
             sortProperty = Property;
         }
@@ -420,12 +418,12 @@ namespace Microsoft.Office.Interop.Outlook
         public string Body { get; set; }
         public string Location { get; set; }
         public string BillingInformation { get; set; }
-        public string Categories { get; set; }
-        public string Organizer { get; set; }
-        public string RequiredAttendees { get; set; }
+        public string Categories { get; }
+        public string Organizer { get; }
+        public string RequiredAttendees { get; }
         public OlSensitivity Sensitivity { get; set; }
         public OlBusyStatus BusyStatus { get; set; }
-        public OlMeetingStatus MeetingStatus { get; set; }
+        public OlMeetingStatus MeetingStatus { get; }
         public DateTime LastModificationTime { get; private set; }
         public ItemProperties ItemProperties { get; }
         public ItemProperties UserProperties { get { return ItemProperties; } }
@@ -554,7 +552,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         public DateTime EndTime
         {
-            get { return StartTime.AddMinutes(Duration); }
             set { Duration = ((int)(value.TimeOfDay - StartTime.TimeOfDay).TotalMinutes + 1440) % 1440; }
         }
 
@@ -756,13 +753,13 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class Action
     {
-        public string Name { get; set; }
+        public string Name { get; }
     }
 
     public class Recipient
     {
-        public string Name { get; set; }
-        public OlResponseStatus MeetingResponseStatus { get; set; }
+        public string Name { get; }
+        public OlResponseStatus MeetingResponseStatus { get; }
     }
 
     /// <summary>An Outlook window of an item; ribbons are looked up by it.</summary>
@@ -778,5 +775,5 @@ namespace Microsoft.Office.Interop.Outlook
 
 namespace Microsoft.Office.Core
 {
-    public enum RibbonControlSize { RibbonControlSizeRegular, RibbonControlSizeLarge }
+    public enum RibbonControlSize { RibbonControlSizeLarge }
 }

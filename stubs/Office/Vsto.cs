@@ -19,10 +19,7 @@ namespace Microsoft.VisualStudio.Tools.Applications.Runtime
     {
         public StartupObjectAttribute(int index)
         {
-            Index = index;
         }
-
-        public int Index { get; }
     }
 
     /// <summary>The data cache of a document. An Outlook add-in has none: its DataHost is null.</summary>
@@ -161,19 +158,13 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public class RibbonControlEventArgs : EventArgs
     {
-        public RibbonControlEventArgs(RibbonControl control)
-        {
-            Control = control;
-        }
-
-        public RibbonControl Control { get; }
     }
 
     public class RibbonUIEventArgs : EventArgs
     {
     }
 
-    public enum RibbonControlIdType { Custom, Office }
+    public enum RibbonControlIdType { Office }
 
     public class RibbonControlId
     {
@@ -227,7 +218,7 @@ namespace Microsoft.Office.Tools.Ribbon
         /// <summary>A person clicks the button.</summary>
         public void PerformClick()
         {
-            Click?.Invoke(this, new RibbonControlEventArgs(this));
+            Click?.Invoke(this, new RibbonControlEventArgs());
         }
     }
 

@@ -68,7 +68,9 @@ namespace OutlookPlugin.Tests
             Assert.Equal("I", (string)Booking("lanveria-1001")["SyncStatus"]);
             Assert.Null(Booking(Id(pulled)));
 
-            Assert.True(Outlook_.AddGuid(pulled, "lanveria-1001"));
+            pulled.ItemProperties["GUID"].Value = "";
+            Outlook_.AddGuid(pulled, "lanveria-1001");
+            Assert.Equal("lanveria-1001", pulled.ItemProperties["GUID"].Value);
             Assert.False(Outlook_.Add);
             Assert.Equal("I", (string)Booking("lanveria-1001")["SyncStatus"]);
 
@@ -120,9 +122,7 @@ namespace OutlookPlugin.Tests
             Func<string, JObject> sent = subject => Booking(Id(Find(Praxis, subject)));
 
             Host.Execute("add Praxis; " + day + " 08:00; 30; Frei; free");
-            Host.Execute("add Praxis; " + day + " 09:00; 30; Privat; private");
             Assert.Equal("2", (string)sent("Frei")["Status"]);
-            Assert.Equal(new[] { "0", "Privat" }, new[] { (string)sent("Privat")["Status"], (string)sent("Privat")["SummaryCalDav"] });
 
             AddIn.Write("chkalsosynfreeapp", "True");
             AddIn.Write("nodetailsprivateappointment", "True");

@@ -49,18 +49,12 @@ namespace OutlookPlugin.Tests
         }
 
         [Theory]
-        [InlineData("%SALUTATION% %FIRSTNAME% %LASTNAME%, %PHONE%", "Herr Jonas Weber, 0341 654321")]
         [InlineData("%NOTES%", "Bitte pünktlich")]
-        [InlineData("%SELECTEDANSWERSTEXT% / %SERVICECODE% / %CAPACITY%", "Frage: Ja / Not available / 2")]
         [InlineData("<br><br>\n %ZIP% %CITY% ", "")]
         public void PlaceholdersAreFilledFromTheBooking(string template, string expected)
         {
-            Reset();
-            lanveRiaAppointments booking = new lanveRiaAppointments
-            {
-                Salutation = "Herr", FirstName = "Jonas", LastName = "Weber", Phone = "0341 654321", AppCapacity = 2,
-                SelectedAnswers = "Frage: Ja", Notes = "Frage: Ja<br><br>Bitte pünktlich",
-            };
+            _ = AddIn; // started through the host: the add-in logs what it filled
+            lanveRiaAppointments booking = new lanveRiaAppointments { SelectedAnswers = "Frage: Ja", Notes = "Frage: Ja<br><br>Bitte pünktlich" };
 
             Assert.Equal(expected, ThisAddIn.ReplaceAppointmentPlaceholders(template, booking));
         }

@@ -113,6 +113,9 @@ namespace OutlookPlugin.Tests
             using (frmSetting form = Open())
             {
                 EnterKeysAndMapping(form);
+                DataRow labor = Mapping(form).Single(r => (string)r["olcalname"] == "Labor");
+                labor["destcalendarcombo"] = "Labor";
+                labor["enabled"] = false;
                 Control<Button>(form, "btnUpload").PerformClick();
                 Assert.Equal("Hochladen beendet, 0 Fehler.", Control<Label>(form, "lblStatus").Text);
             }

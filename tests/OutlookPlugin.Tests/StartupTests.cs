@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Xunit;
 
@@ -8,17 +7,13 @@ namespace OutlookPlugin.Tests
     public class StartupTests
     {
         [Fact]
-        public void StartupLabelsTheRibbonButtonsFromTheServersChangelog()
+        public void StartupWithSavedSettingsLabelsTheButtonsWatchesTheMappedCalendarAndStartsTheWorker()
         {
-            ThisAddIn addIn = TestEnvironment.AddIn;
+            string label = "lanveRia" + Environment.NewLine + "V 1.0.0.0 (current update 1.1.0.0)|Bitte downloaden und installieren Sie die neueste Version" + Environment.NewLine + "Please download and install the latest version!";
 
-            foreach (var button in new[] { Globals.Ribbons.Ribbon.btnlanveriaSetting, Globals.Ribbons.Ribbon.btnSettingAppointment })
-            {
-                Assert.Equal("lanveRia" + Environment.NewLine + "V 1.0.0.0 (current update 1.1.0.0)", button.Label);
-                Assert.StartsWith("Bitte downloaden und installieren Sie die neueste Version", button.SuperTip);
-                Assert.NotNull(button.Image);
-            }
-            Assert.Equal("lanveRia GmbH", ThisAddIn.Company);
+            Assert.Equal(new[] { label, label }, TestEnvironment.StartupLabels);
+            Assert.Equal(new[] { "Praxis" }, TestEnvironment.StartupMonitors);
+            Assert.True(TestEnvironment.StartupWorkerRuns);
         }
 
         [Fact]

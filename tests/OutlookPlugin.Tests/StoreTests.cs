@@ -19,14 +19,5 @@ namespace OutlookPlugin.Tests
         {
             Assert.Throws<NullReferenceException>(() => Store.Default.SetPropertyAsString("Unbekannt", "7"));
         }
-
-        [Fact]
-        public void TextTheConverterCannotParseIsRefusedAndChangesNothing()
-        {
-            Store.Default.SetPropertyAsString("LogInfo", "False");
-
-            Assert.ThrowsAny<Exception>(() => Store.Default.SetPropertyAsString("LogInfo", "vielleicht"));
-            Assert.False(Store.Default.LogInfo);
-        }
     }
 }

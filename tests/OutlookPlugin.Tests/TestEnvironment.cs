@@ -49,8 +49,26 @@ namespace OutlookPlugin.Tests
             Service.Start(port);
             Registry.CurrentUser.DeleteSubKeyTree(SubKey, false);
             Host = new OutlookHost(new[] { "Praxis", "Labor" });
+            // Outlook starts with the settings saved, the worker at 0 minutes and held by the upload
+            // lock, so that only start-up itself labels the ribbon buttons.
+            Action<string, string> save = (name, value) => Registry.CurrentUser.CreateSubKey(SubKey).SetValue(name.ToUpper(), value);
+            SaveSettings(save);
+            save("intervaltimer", "0");
+            ThisAddIn.AppSyncIsLocked = true;
             Host.Start(typeof(ThisAddIn).Assembly.Location);
+            StartupLabels = new[] { Globals.Ribbons.Ribbon.btnlanveriaSetting, Globals.Ribbons.Ribbon.btnSettingAppointment }.Select(b => b.Label + "|" + b.SuperTip).ToArray();
+            StartupMonitors = ThisAddIn._outlookMonitoredFolders?.Select(m => m._folder.Name).ToArray();
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (AddIn.Result == null && DateTime.Now < end)
+                Thread.Sleep(50);
+            StartupWorkerRuns = AddIn.Result != null && ThisAddIn.lanveRiaScheduler.IsBusy;
+            StopWorker();
         }
+
+        /// <summary>The ribbon buttons' label and SuperTip, the monitored calendars and whether the worker ran with the saved keys, right after start-up.</summary>
+        public static readonly string[] StartupLabels;
+        public static readonly string[] StartupMonitors;
+        public static readonly bool StartupWorkerRuns;
 
         public static ThisAddIn AddIn { get { return (ThisAddIn)Host.AddIn; } }
         public static MAPIFolder Praxis { get { return Host.Calendar.Folders.First(f => f.Name == "Praxis"); } }
@@ -84,18 +102,23 @@ namespace OutlookPlugin.Tests
         public static void Configure()
         {
             Reset();
-            AddIn.Write("publickey", (string)Seed["publickey"]);
-            AddIn.Write("privatekey", (string)Seed["privatekey"]);
+            SaveSettings(AddIn.Write);
+            AddIn.InitRegistry();
+            Outlook_.getCalFolderName(true);
+            AddIn.FolderMonitor(true);
+            AddIn.Result = OutlookPlugin.Framework.UL.Action.GetAllCalendersIDs(ServiceUrl + "api/calendar", ThisAddIn.reg_publickey, ThisAddIn.reg_privatekey);
+        }
+
+        private static void SaveSettings(Action<string, string> write)
+        {
+            write("publickey", (string)Seed["publickey"]);
+            write("privatekey", (string)Seed["privatekey"]);
             DataTable mapping = new DataTable();
             foreach (string column in new[] { "olcalname", "folderentryid", "entryid", "destcalendarcombo", "enabled", "exchangestoretype" })
                 mapping.Columns.Add(column, column == "enabled" ? typeof(bool) : typeof(string));
             mapping.Rows.Add("Praxis", Praxis.EntryID, "11", "Praxis Dr. Muster", true, "3 olNotExchange");
             mapping.Rows.Add("Labor", Labor.EntryID, "12", "Labor", false, "3 olNotExchange");
-            AddIn.Write("data", JsonConvert.SerializeObject(mapping));
-            AddIn.InitRegistry();
-            Outlook_.getCalFolderName(true);
-            AddIn.FolderMonitor(true);
-            AddIn.Result = OutlookPlugin.Framework.UL.Action.GetAllCalendersIDs(ServiceUrl + "api/calendar", ThisAddIn.reg_publickey, ThisAddIn.reg_privatekey);
+            write("data", JsonConvert.SerializeObject(mapping));
         }
 
         /// <summary>Runs the add-in's sync worker, at an interval of 0 minutes, until done holds.</summary>
