@@ -49,10 +49,11 @@ namespace CreateLogFiles
                 lock (logLock)
                 {
                     sErrorTime = DateTime.Now.ToString("yyyyMMdd");
-                    StreamWriter sw = new StreamWriter(logPathName + "TerminLog_" + sErrorTime + ".txt", true);
-                    sw.WriteLine(sLogFormat + sErrMsg);
-                    sw.Flush();
-                    sw.Close();
+                    using (StreamWriter sw = new StreamWriter(logPathName + "TerminLog_" + sErrorTime + ".txt", true))
+                    {
+                        sw.WriteLine(sLogFormat + sErrMsg);
+                        sw.Flush();
+                    }
                 }
             }
             catch

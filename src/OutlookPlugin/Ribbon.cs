@@ -11,8 +11,8 @@ namespace OutlookPlugin
         private void btnlanveriaSetting_Click(object sender, RibbonControlEventArgs e)
         {
             // Opened modally, so Outlook waits until the settings form is closed.
-            Framework.UL.frmSetting frm = new Framework.UL.frmSetting();
-            frm.ShowDialog();
+            using (Framework.UL.frmSetting frm = new Framework.UL.frmSetting())
+                frm.ShowDialog();
         }
     }
 }

@@ -158,7 +158,7 @@ namespace OutlookPlugin
                     try
                     {
                         if (_outlookMonitoredFolders != null && _outlookMonitoredFolders.Count > 0 && _outlookMonitoredFolders.Where(x => x._folder.EntryID == fld.EntryId).Count() > 0)
-                            return;
+                            continue;
 
                         var folder = new OutlookFolderMonitor<Outlook.AppointmentItem>((Outlook.Folder)Framework.BL.Outlook_.GetMapiFolderBylanveRiaFolderId(fld.CalendarID.ToString(), false), false);
                         if (_outlookMonitoredFolders == null)
@@ -166,8 +166,9 @@ namespace OutlookPlugin
 
                         _outlookMonitoredFolders.Add(folder);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        Globals.ThisAddIn.Log.LogMessage("FolderMonitor failed for " + fld.Foldername + ": " + ex.Message);
                     }
                 }
             }
@@ -252,11 +253,13 @@ namespace OutlookPlugin
         /// <returns></returns>
         public object Read(string keyName)
         {
-            RegistryKey sk1 = Registry.CurrentUser.OpenSubKey(subKey);
-            if (sk1 == null)
-                return null;
-            else
-                return sk1.GetValue(keyName.ToUpper());
+            using (RegistryKey sk1 = Registry.CurrentUser.OpenSubKey(subKey))
+            {
+                if (sk1 == null)
+                    return null;
+                else
+                    return sk1.GetValue(keyName.ToUpper());
+            }
         }
 
         /// <summary>
@@ -267,7 +270,8 @@ namespace OutlookPlugin
 
         public void Write(string keyName, string value)
         {
-            Registry.CurrentUser.CreateSubKey(subKey).SetValue(keyName.ToUpper(), value);
+            using (RegistryKey sk1 = Registry.CurrentUser.CreateSubKey(subKey))
+                sk1.SetValue(keyName.ToUpper(), value);
         }
 
         public string GetVersionFromServer(bool GetLastVersionOnly, bool OutputAsJson)
@@ -461,94 +465,105 @@ namespace OutlookPlugin
                         continue;
                     }
 
-                    DeleteChangeLogEntries();
-                    Globals.ThisAddIn.CheckSetVersion(true);
+                    // A failed cycle is logged and the next one runs after the interval.
+                    try
+                    {
+                        DeleteChangeLogEntries();
+                        Globals.ThisAddIn.CheckSetVersion(true);
 
-                    Globals.ThisAddIn.Log.LogMessage("Reading API for placeholder on Outlook start");
-                    placeholder = Framework.UL.Action.GetPlaceHolders(Urls.Template, "GET");
-                    gPlaceholder = placeholder;
-                    if (placeholder == null)
-                    {
-                        Globals.ThisAddIn.Log.LogMessage("Placeholdrs returning null data");
-                    }
-                    else
-                    {
-                        if (Globals.ThisAddIn.Result != null)
+                        Globals.ThisAddIn.Log.LogMessage("Reading API for placeholder on Outlook start");
+                        placeholder = Framework.UL.Action.GetPlaceHolders(Urls.Template, "GET");
+                        gPlaceholder = placeholder;
+                        if (placeholder == null)
                         {
-                            System.Windows.Forms.Application.DoEvents();
-                            if (Framework.BL.Common.Token)
+                            Globals.ThisAddIn.Log.LogMessage("Placeholdrs returning null data");
+                        }
+                        else
+                        {
+                            if (Globals.ThisAddIn.Result != null)
                             {
-                                string syncToken = reg_synctoken;
-                                string url = Urls.appointmentSyncToken.Replace("#SyncToken", syncToken);
-                                url = url + "&Versionsinfo=" + Versionsinfo + "&fromsyncplugin=" + Version +
-                                        "&createwhennotexists=" + createwhennotexists + "&updatewhenexists=" + updatewhenexists;
-
-                                url = url + "&compilationdate=" + CompilationDate + "&computername=" + Environment.MachineName +
-                                        "&username=" + Environment.UserName + "&userdomainname=" + Environment.UserDomainName;
-
-                                Globals.ThisAddIn.Log.LogMessage("Last sync Token:" + syncToken);
-                                Globals.ThisAddIn.Log.LogMessage("Start fetching lanveRia server for any Appointments with token Id " + syncToken + " and API " + Urls.appointmentSyncToken);
-                                Globals.ThisAddIn.Log.LogMessage(string.Format("Proxy:{0} Adress: {1} Port: {2} ", reg_proxyisactive, reg_proxyaddress, reg_proxyport));
-
-                                AppQuitIsLocked = true;
-                                Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (Global):" + AppQuitIsLocked.ToString());
-                                AppointmentCollections Response = Framework.UL.Action.SyncServerToOutlook(url, "GET");
-
-                                if (Response == null)
+                                System.Windows.Forms.Application.DoEvents();
+                                if (Framework.BL.Common.Token)
                                 {
-                                    Globals.ThisAddIn.Log.LogMessage("Current response recevied NULL (data not found) from lanveRia Server for API " + url);
+                                    string syncToken = reg_synctoken;
+                                    string url = Urls.appointmentSyncToken.Replace("#SyncToken", syncToken);
+                                    url = url + "&Versionsinfo=" + Versionsinfo + "&fromsyncplugin=" + Version +
+                                            "&createwhennotexists=" + createwhennotexists + "&updatewhenexists=" + updatewhenexists;
 
-                                    AppQuitIsLocked = false;
-                                    Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (Response == null):" + AppQuitIsLocked.ToString());
-                                }
-                                else
-                                {
-                                    if (!Response.NewSyncToken)
+                                    url = url + "&compilationdate=" + CompilationDate + "&computername=" + Environment.MachineName +
+                                            "&username=" + Environment.UserName + "&userdomainname=" + Environment.UserDomainName;
+
+                                    Globals.ThisAddIn.Log.LogMessage("Last sync Token:" + syncToken);
+                                    Globals.ThisAddIn.Log.LogMessage("Start fetching lanveRia server for any Appointments with token Id " + syncToken + " and API " + Urls.appointmentSyncToken);
+                                    Globals.ThisAddIn.Log.LogMessage(string.Format("Proxy:{0} Adress: {1} Port: {2} ", reg_proxyisactive, reg_proxyaddress, reg_proxyport));
+
+                                    AppQuitIsLocked = true;
+                                    Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (Global):" + AppQuitIsLocked.ToString());
+                                    AppointmentCollections Response = Framework.UL.Action.SyncServerToOutlook(url, "GET");
+
+                                    if (Response == null)
                                     {
+                                        Globals.ThisAddIn.Log.LogMessage("Current response recevied NULL (data not found) from lanveRia Server for API " + url);
+
                                         AppQuitIsLocked = false;
-                                        Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (!Response.NewSyncToken):" + AppQuitIsLocked.ToString());
+                                        Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (Response == null):" + AppQuitIsLocked.ToString());
                                     }
                                     else
                                     {
-                                        #region NewAppointment_DataModel
-                                        Globals.ThisAddIn.Log.LogMessage("Start creating appointments from lanveRia server calenders to  Outlook calenders:'");
-                                        for (int idx = 0; idx <= Response.lanveRia.Count - 1; idx++)
+                                        if (!Response.NewSyncToken)
                                         {
-                                            if (!Framework.BL.Outlook_.getCalFolderName(false).OFolders.Exists(x => x.CalendarID == Response.lanveRia[idx].CalendarID.ToString() && x.Enable))
-                                            {
-                                                Globals.ThisAddIn.Log.LogMessage(string.Format("Calendar:{0} is disabled for sync and skipped", Response.lanveRia[idx].CalendarID));
-                                                continue;
-                                            }
-
-                                            if (Response.lanveRia[idx].SyncStatus == "I" || Response.lanveRia[idx].SyncStatus == "U")
-                                            {
-                                                Globals.ThisAddIn.Log.LogMessage(string.Format("Status {0} Add Properties Body and Subject for lanveRiaAppt.ExternalID ={1}", Response.lanveRia[idx].SyncStatus, Response.lanveRia[idx].ExternalID));
-                                                a = ReplaceAppointmentPlaceholders(placeholder.Summary, Response.lanveRia[idx], "Summary_Body");
-                                                b = ReplaceAppointmentPlaceholders(placeholder.Title, Response.lanveRia[idx], "Title_Subject");
-
-                                                Framework.BL.Outlook_.AddAppointment(a, b, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, false);
-                                            }
-                                            else if (Response.lanveRia[idx].SyncStatus == "D")
-                                            {
-                                                Globals.ThisAddIn.Log.LogMessage(string.Format("Status {0} Add Properties Body and Subject for lanveRiaAppt.ExternalID ={1}", Response.lanveRia[idx].SyncStatus, Response.lanveRia[idx].ExternalID));
-                                                if (Convert.ToInt64(Response.lanveRia[idx].RecurrenceParentID) != 0)
-                                                {
-                                                    Framework.BL.Outlook_.AddAppointment(a, b, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, true);
-                                                }
-                                                else
-                                                {
-                                                    Framework.BL.Outlook_.DeleteAppointment(Response.lanveRia[idx]);
-                                                }
-                                            }
+                                            AppQuitIsLocked = false;
+                                            Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (!Response.NewSyncToken):" + AppQuitIsLocked.ToString());
                                         }
-                                        #endregion
+                                        else
+                                        {
+                                            #region NewAppointment_DataModel
+                                            Globals.ThisAddIn.Log.LogMessage("Start creating appointments from lanveRia server calenders to  Outlook calenders:'");
+                                            for (int idx = 0; idx <= Response.lanveRia.Count - 1; idx++)
+                                            {
+                                                if (!Framework.BL.Outlook_.getCalFolderName(false).OFolders.Exists(x => x.CalendarID == Response.lanveRia[idx].CalendarID.ToString() && x.Enable))
+                                                {
+                                                    Globals.ThisAddIn.Log.LogMessage(string.Format("Calendar:{0} is disabled for sync and skipped", Response.lanveRia[idx].CalendarID));
+                                                    continue;
+                                                }
 
-                                        AppQuitIsLocked = false;
-                                        Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (Do work Appointments):" + AppQuitIsLocked.ToString());
+                                                if (Response.lanveRia[idx].SyncStatus == "I" || Response.lanveRia[idx].SyncStatus == "U")
+                                                {
+                                                    Globals.ThisAddIn.Log.LogMessage(string.Format("Status {0} Add Properties Body and Subject for lanveRiaAppt.ExternalID ={1}", Response.lanveRia[idx].SyncStatus, Response.lanveRia[idx].ExternalID));
+                                                    a = ReplaceAppointmentPlaceholders(placeholder.Summary, Response.lanveRia[idx], "Summary_Body");
+                                                    b = ReplaceAppointmentPlaceholders(placeholder.Title, Response.lanveRia[idx], "Title_Subject");
+
+                                                    Framework.BL.Outlook_.AddAppointment(a, b, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, false);
+                                                }
+                                                else if (Response.lanveRia[idx].SyncStatus == "D")
+                                                {
+                                                    Globals.ThisAddIn.Log.LogMessage(string.Format("Status {0} Add Properties Body and Subject for lanveRiaAppt.ExternalID ={1}", Response.lanveRia[idx].SyncStatus, Response.lanveRia[idx].ExternalID));
+                                                    if (Convert.ToInt64(Response.lanveRia[idx].RecurrenceParentID) != 0)
+                                                    {
+                                                        Framework.BL.Outlook_.AddAppointment(a, b, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, true);
+                                                    }
+                                                    else
+                                                    {
+                                                        Framework.BL.Outlook_.DeleteAppointment(Response.lanveRia[idx]);
+                                                    }
+                                                }
+                                            }
+                                            #endregion
+
+                                            AppQuitIsLocked = false;
+                                            Globals.ThisAddIn.Log.LogMessage("Syncflag Lock (Do work Appointments):" + AppQuitIsLocked.ToString());
+                                        }
                                     }
                                 }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        string errormsg = reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString()
+                                                                                             : ex.Message.ToString();
+                        Globals.ThisAddIn.Log.LogMessage("Error in lanveRiaScheduler_DoWork :" + errormsg);
+                        AppQuitIsLocked = false;
                     }
                 }
             }

@@ -203,8 +203,7 @@ namespace Rest
                      return e.ToString();
                  }
              }
-             // UTF-8 decoding is used here, while the request-body methods below encode with
-             // ASCII.
+             // UTF-8 decoding is used here, as the request-body methods below encode with UTF-8.
              return System.Text.Encoding.UTF8.GetString(response);
          }
     
@@ -290,9 +289,7 @@ namespace Rest
                  SetHeader(request, ApiHeader);
                  if (!string.IsNullOrEmpty(Data))
                  {
-                     // ASCII encoding turns every character outside ASCII into '?' before it is
-                     // sent.
-                     byte[] DataBytes = (new ASCIIEncoding()).GetBytes(Data);
+                     byte[] DataBytes = Encoding.UTF8.GetBytes(Data);
                      request.ContentLength = DataBytes.Length;
                      var RequestStream = request.GetRequestStream();
                      RequestStream.Write(DataBytes, 0, DataBytes.Length);
@@ -323,7 +320,7 @@ namespace Rest
 
                  // Unlike the overload above, there is no empty check here; null Data throws and
                  // is caught and logged.
-                 byte[] DataBytes = (new ASCIIEncoding()).GetBytes(Data);
+                 byte[] DataBytes = Encoding.UTF8.GetBytes(Data);
                  request.ContentLength = DataBytes.Length;
                  var RequestStream = request.GetRequestStream();
                  RequestStream.Write(DataBytes, 0, DataBytes.Length);

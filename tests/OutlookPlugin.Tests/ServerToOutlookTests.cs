@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using Microsoft.Office.Interop.Outlook;
+using Newtonsoft.Json.Linq;
 using OutlookPlugin.Framework.BL;
 using OutlookPlugin.Framework.UL.Responses;
 using Xunit;
@@ -48,6 +50,32 @@ namespace OutlookPlugin.Tests
             Assert.Equal("7", AddIn.Read("synctoken"));
         }
 
+        [Fact]
+        public void TheWorkerGoesOnWithoutPlaceholdersAndAfterAFailedCycle()
+        {
+            Configure();
+            string seedFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json");
+            string seed = File.ReadAllText(seedFile);
+            JObject noPlaceholders = JObject.Parse(seed);
+            noPlaceholders["placeholders"] = new JArray();
+            File.WriteAllText(seedFile, noPlaceholders.ToString());
+            Service.Load();
+            File.WriteAllText(seedFile, seed);
+            int start = LogText().Length;
+            AddIn.Write("intervaltimer", "0");
+            AddIn.InitRegistry();
+            AddIn.SyncServerToOutlook_Thread();
+            Wait(() => LogText().Substring(start).Contains("Placeholdrs returning null data"));
+
+            // The service refuses the next cycle's requests, then accepts them again and has its placeholders back.
+            ThisAddIn.reg_privatekey = "falsch";
+            Wait(() => LogText().Substring(start).Contains("Error in lanveRiaScheduler_DoWork"));
+            ThisAddIn.reg_privatekey = (string)Seed["privatekey"];
+            Service.Load();
+            Wait(() => Find(Praxis, "Anna Schmidt, 0341 123456") != null);
+            StopWorker();
+        }
+
         [Theory]
         [InlineData("%NOTES%", "Bitte pünktlich")]
         [InlineData("<br><br>\n %ZIP% %CITY% ", "")]
@@ -88,6 +116,8 @@ namespace OutlookPlugin.Tests
             Assert.Equal(new object[] { OlRecurrenceType.olRecursMonthNth, 5, OlDaysOfWeek.olFriday }, new object[] { lastFriday.RecurrenceType, lastFriday.Instance, lastFriday.DayOfWeekMask });
             RecurrencePattern yearly = Pattern("y", "FREQ=YEARLY;INTERVAL=2;BYMONTH=3;BYMONTHDAY=1");
             Assert.Equal(new object[] { OlRecurrenceType.olRecursYearly, 24, 3, true }, new object[] { yearly.RecurrenceType, yearly.Interval, yearly.MonthOfYear, yearly.NoEndDate });
+            RecurrencePattern secondTuesday = Pattern("n", "FREQ=YEARLY;INTERVAL=1;BYMONTH=3;BYSETPOS=2;BYDAY=TU;COUNT=3");
+            Assert.Equal(new object[] { OlRecurrenceType.olRecursYearNth, 12, 2, new DateTime(2029, 3, 13) }, new object[] { secondTuesday.RecurrenceType, secondTuesday.Interval, secondTuesday.Instance, secondTuesday.PatternEndDate });
             Assert.Null(Pattern("h", "FREQ=HOURLY;COUNT=3"));
         }
     }

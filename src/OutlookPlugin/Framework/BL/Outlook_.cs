@@ -237,6 +237,9 @@ namespace OutlookPlugin.Framework.BL
                             {
                                 objRP.RecurrenceType = OlRecurrenceType.olRecursYearNth;
                                 objRP.Instance = (Convert.ToInt16(lstOut["BYSETPOS"]) != -1 ? Convert.ToInt16(lstOut["BYSETPOS"]) : 5);
+                                // Setting the type starts the pattern anew, so the month is set again.
+                                if (lstOut.ContainsKey("BYMONTH"))
+                                    objRP.MonthOfYear = Convert.ToInt32(lstOut["BYMONTH"]);
                             }
 
                             break;
@@ -314,7 +317,7 @@ namespace OutlookPlugin.Framework.BL
                     {
                         // Outlook counts yearly intervals in months. For example, INTERVAL=2
                         // becomes 24.
-                        if (objRP.RecurrenceType == OlRecurrenceType.olRecursYearly)
+                        if (objRP.RecurrenceType == OlRecurrenceType.olRecursYearly || objRP.RecurrenceType == OlRecurrenceType.olRecursYearNth)
                         {
                             objRP.Interval = Convert.ToInt32(lstOut["INTERVAL"]) * 12;
                         }
@@ -612,7 +615,6 @@ namespace OutlookPlugin.Framework.BL
                                         AppointmentItem app = managedObjectWrapper.Resource;
                                         DeleteExceptionFromOutlookTolanveRia(app, objExceptions.OriginalDate.Add(p.StartTime.TimeOfDay), guid1, CalId);
                                     }
-                                    managedObjectWrapper.ReleaseComObject();
                                 }
                             }
                             catch (System.Exception ex)
@@ -751,6 +753,10 @@ namespace OutlookPlugin.Framework.BL
                     returnData = new StringBuilder();
 
                     Globals.ThisAddIn.Log.LogMessage($"ExceptionFromlanveRiaToOutlook >> Check Rec:{checkData}");
+                    // The previous transaction's folder and items are released before they are replaced.
+                    restrictedItems.ReleaseComObject();
+                    calendarItems.ReleaseComObject();
+                    objFolder.ReleaseComObject();
                     objFolder = GetMapiFolderBylanveRiaFolderId(obj.AppCalendarID.ToString());
                     calendarItems = objFolder.Items;
                     calendarItems.Sort("[Start]");
@@ -929,7 +935,7 @@ namespace OutlookPlugin.Framework.BL
                 {
                     act_lanveRiaguid = AppoIds.lanveRia[index].ID;
                     UL.Action.SetSyncKeysTransaction(a, OriginalDate, AppoIds.lanveRia[index], tt, string.Empty, string.Empty);
-                    Sync(a, "PUT", true, tt, act_lanveRiaguid, true);
+                    Sync(a, "PUT", true, tt, act_lanveRiaguid, index == AppoIds.lanveRia.Count - 1);
                 }
             }
             catch (System.Exception ex)
@@ -1348,6 +1354,7 @@ namespace OutlookPlugin.Framework.BL
                     // master exists.
                     app = (AppointmentItem)((Items)folderAddAppointments.Items).Add(OlItemType.olAppointmentItem);
                     System.Object appoint = Globals.ThisAddIn.Application.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olAppointmentItem);
+                    appoint.ReleaseComObject();
                     if (updateApp)
                     {
                         Globals.ThisAddIn.Log.LogMessage(string.Format("!!! CreateItem for missing Update folderapp lanveRiaAppt.ExternalID ={0}", lanveRiaAppt.ExternalID));
@@ -1387,7 +1394,7 @@ namespace OutlookPlugin.Framework.BL
                         Globals.ThisAddIn.Log.LogMessage($"Current response recevied NULL (data not found) from lanveRia Server for API {_Url}");
 
                     Globals.ThisAddIn.Log.LogMessage("Start creating exceptions >> Update from lanveRia server calenders to  Outlook calenders:'");
-                    for (int c_ = 0; c_ <= AppoIds.lanveRia.Count - 1; c_++)
+                    for (int c_ = 0; AppoIds != null && c_ <= AppoIds.lanveRia.Count - 1; c_++)
                     {
                         if (AppoIds.lanveRia[c_].SyncStatus == "I" || AppoIds.lanveRia[c_].SyncStatus == "U" || AppoIds.lanveRia[c_].SyncStatus == "D")
                         {
@@ -1698,7 +1705,7 @@ namespace OutlookPlugin.Framework.BL
             }
             finally
             {
-                if (apoItem != null && System.Runtime.InteropServices.Marshal.IsComObject(apoItem))
+                if (unloadComObject && apoItem != null && System.Runtime.InteropServices.Marshal.IsComObject(apoItem))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(apoItem);
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Globalization;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
@@ -78,8 +79,8 @@ namespace OutlookPlugin.Framework.UL
                 _errorcount = 0;
                 _errormessage = string.Empty;
                 string nosyncresult = "Es wurden keine Kalender festgelegt!";
-                // Sync stays locked while uploading. The lock is cleared on a folder error and at
-                // normal completion.
+                // Sync stays locked while uploading. The lock is cleared on a folder error, at
+                // normal completion and on any other error.
                 ThisAddIn.AppSyncIsLocked = true;
                 Globals.ThisAddIn.Log.LogMessage("Uploadflag is active, Sync is locked (Action == UploadMappedCalenders):" + ThisAddIn.AppSyncIsLocked.ToString());
                 for (int i = 0; i < tbl_.Rows.Count; i++)
@@ -201,6 +202,8 @@ namespace OutlookPlugin.Framework.UL
             {
                 string logmessage = (ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true") ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
                 Globals.ThisAddIn.Log.LogMessage("ERROR: UploadmappedCalendars:" + logmessage);
+                oPbar.Visible = false;
+                ThisAddIn.AppSyncIsLocked = false;
                 return "False";
             }
         }
@@ -499,12 +502,12 @@ namespace OutlookPlugin.Framework.UL
             Header headers = CreateHashHeaders(ThisAddIn.reg_publickey, ThisAddIn.reg_privatekey);
 
             string json = Rest.RestApi.GetResponse(Url, null, Verb, headers);
-            // Returns null for an empty body or one that contains "Bad Request". Only the first
-            // placeholder is returned.
+            // Returns null for an empty body, one that contains "Bad Request" or an empty list.
+            // Only the first placeholder is returned.
             if (json == "" || json.Contains("Bad Request")) return null;
             Globals.ThisAddIn.Log.LogMessage("GetPlaceHolders: Response for " + Verb + ":" + json);
             json = "{\r\n                \"PlaceHolder\":" + json + "}";
-            return JsonConvert.DeserializeObject<RootObject>(json).PlaceHolder[0];
+            return JsonConvert.DeserializeObject<RootObject>(json).PlaceHolder.FirstOrDefault();
         }
 
         /// <summary>
