@@ -54,13 +54,12 @@ namespace OutlookPlugin.Tests
         public void TheWorkerGoesOnWithoutPlaceholdersAndAfterAFailedCycle()
         {
             Configure();
-            string seedFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json");
-            string seed = File.ReadAllText(seedFile);
+            string seed = File.ReadAllText(SeedFile);
             JObject noPlaceholders = JObject.Parse(seed);
             noPlaceholders["placeholders"] = new JArray();
-            File.WriteAllText(seedFile, noPlaceholders.ToString());
+            File.WriteAllText(SeedFile, noPlaceholders.ToString());
             Service.Load();
-            File.WriteAllText(seedFile, seed);
+            File.WriteAllText(SeedFile, seed);
             int start = LogText().Length;
             AddIn.Write("intervaltimer", "0");
             AddIn.InitRegistry();

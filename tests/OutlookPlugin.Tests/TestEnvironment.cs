@@ -28,6 +28,7 @@ namespace OutlookPlugin.Tests
     internal static class TestEnvironment
     {
         public const string SubKey = @"Software\lanveRia\SyncOutlookPlugin";
+        public static readonly string SeedFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json");
         public static readonly JObject Seed;
         // Test code names the service by this, not by Rest.Urls: the runtime may set up Rest.Urls
         // as soon as a method naming it is compiled, before the address setting below is made.
@@ -37,15 +38,14 @@ namespace OutlookPlugin.Tests
 
         static TestEnvironment()
         {
-            string seedFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json");
-            Seed = JObject.Parse(File.ReadAllText(seedFile));
+            Seed = JObject.Parse(File.ReadAllText(SeedFile));
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             ServiceUrl = "http://127.0.0.1:" + port + "/";
             Environment.SetEnvironmentVariable("LANVERIA_SERVICE_URL", ServiceUrl);
-            Service = new BookingServer(seedFile);
+            Service = new BookingServer(SeedFile);
             Service.Start(port);
             Registry.CurrentUser.DeleteSubKeyTree(SubKey, false);
             Host = new OutlookHost(new[] { "Praxis", "Labor" });
