@@ -11,7 +11,7 @@ namespace CreateLogFiles
     {
         private static readonly object logLock = new object();
         private string sLogFormat;
-        private string sErrorTime;
+        private string sLogDate;
         private string logPathName;
 
         public CreateLogFiles()
@@ -27,7 +27,7 @@ namespace CreateLogFiles
             // midnight writes to the new day's file.
             sLogFormat = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToLongTimeString().ToString() + " ==> ";
 
-            sErrorTime = DateTime.Now.ToString("yyyyMMdd");
+            sLogDate = DateTime.Now.ToString("yyyyMMdd");
         }
 
         /// <summary>
@@ -48,8 +48,8 @@ namespace CreateLogFiles
                 // threads do not interleave within the same file.
                 lock (logLock)
                 {
-                    sErrorTime = DateTime.Now.ToString("yyyyMMdd");
-                    using (StreamWriter sw = new StreamWriter(logPathName + "TerminLog_" + sErrorTime + ".txt", true))
+                    sLogDate = DateTime.Now.ToString("yyyyMMdd");
+                    using (StreamWriter sw = new StreamWriter(logPathName + "TerminLog_" + sLogDate + ".txt", true))
                     {
                         sw.WriteLine(sLogFormat + sErrMsg);
                         sw.Flush();

@@ -439,8 +439,8 @@ namespace OutlookPlugin
                 else
                     Globals.ThisAddIn.Log.LogMessage("Fetching lanveRia calendars from server on Outlook startup: Fetched failed");
 
-                string a = string.Empty;
-                string b = string.Empty;
+                string body = string.Empty;
+                string subject = string.Empty;
                 PlaceHolder placeholder = null;
 
                 while (!AppQuitIsLocked)
@@ -453,10 +453,9 @@ namespace OutlookPlugin
                         return;
                     }
 
-                    int twoMin = reg_intervaltimer * 60 * 1000;
                     Globals.ThisAddIn.Log.LogMessage("Interval for " + reg_intervaltimer.ToString() + " Mins");
                     Globals.ThisAddIn.Log.LogMessage("Sleeping..." + reg_intervaltimer.ToString() + " Mins");
-                    Thread.Sleep(twoMin);
+                    Thread.Sleep(reg_intervaltimer * 60 * 1000);
                     Globals.ThisAddIn.Log.LogMessage("Wokeup after..." + reg_intervaltimer.ToString() + " Mins");
 
                     if (AppSyncIsLocked)
@@ -530,17 +529,17 @@ namespace OutlookPlugin
                                                 if (Response.lanveRia[idx].SyncStatus == "I" || Response.lanveRia[idx].SyncStatus == "U")
                                                 {
                                                     Globals.ThisAddIn.Log.LogMessage(string.Format("Status {0} Add Properties Body and Subject for lanveRiaAppt.ExternalID ={1}", Response.lanveRia[idx].SyncStatus, Response.lanveRia[idx].ExternalID));
-                                                    a = ReplaceAppointmentPlaceholders(placeholder.Summary, Response.lanveRia[idx], "Summary_Body");
-                                                    b = ReplaceAppointmentPlaceholders(placeholder.Title, Response.lanveRia[idx], "Title_Subject");
+                                                    body = ReplaceAppointmentPlaceholders(placeholder.Summary, Response.lanveRia[idx], "Summary_Body");
+                                                    subject = ReplaceAppointmentPlaceholders(placeholder.Title, Response.lanveRia[idx], "Title_Subject");
 
-                                                    Framework.BL.Outlook_.AddAppointment(a, b, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, false);
+                                                    Framework.BL.Outlook_.AddAppointment(body, subject, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, false);
                                                 }
                                                 else if (Response.lanveRia[idx].SyncStatus == "D")
                                                 {
                                                     Globals.ThisAddIn.Log.LogMessage(string.Format("Status {0} Add Properties Body and Subject for lanveRiaAppt.ExternalID ={1}", Response.lanveRia[idx].SyncStatus, Response.lanveRia[idx].ExternalID));
                                                     if (Convert.ToInt64(Response.lanveRia[idx].RecurrenceParentID) != 0)
                                                     {
-                                                        Framework.BL.Outlook_.AddAppointment(a, b, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, true);
+                                                        Framework.BL.Outlook_.AddAppointment(body, subject, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, true);
                                                     }
                                                     else
                                                     {

@@ -891,17 +891,17 @@ namespace OutlookPlugin.Framework.BL
         /// </summary>
         private static void DeleteExceptionFromOutlookTolanveRia(AppointmentItem a, DateTime OriginalDate, string externalid, string CalId)
         {
-            string tt = "";
+            string originalStartUtc = "";
             try
             {
-                tt = FormatICalDateTime(OriginalDate.ToUniversalTime()) + "Z";
-                AppointmentlanveRia aoj = GetAppointment(a, CalId, true);
+                originalStartUtc = FormatICalDateTime(OriginalDate.ToUniversalTime()) + "Z";
+                AppointmentlanveRia appointmentlanveRia = GetAppointment(a, CalId, true);
                 MAPIFolder mAPIFolder = (MAPIFolder)a.Parent;
                 // The server id of an occurrence is the series id plus "_" plus the UTC original
                 // start. For example, abc becomes abc_20191122T110000Z.
-                aoj.appointmentid = (string.IsNullOrWhiteSpace(aoj.lanveRiaGuid) ? aoj.appointmentid : aoj.lanveRiaGuid) + "_" + tt;
+                appointmentlanveRia.appointmentid = (string.IsNullOrWhiteSpace(appointmentlanveRia.lanveRiaGuid) ? appointmentlanveRia.appointmentid : appointmentlanveRia.lanveRiaGuid) + "_" + originalStartUtc;
                 string strReturn = string.Empty;
-                UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, "DELETE", aoj, mAPIFolder, a.GlobalAppointmentID, true, true, out strReturn);
+                UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, "DELETE", appointmentlanveRia, mAPIFolder, a.GlobalAppointmentID, true, true, out strReturn);
             }
             catch (System.Exception ex)
             {
@@ -915,10 +915,10 @@ namespace OutlookPlugin.Framework.BL
         private static void ExceptionFromOutlookTolanveRia(AppointmentItem a, DateTime OriginalDate, string externalid, string CalId)
         {
             string act_lanveRiaguid = "";
-            string tt = "";
+            string originalStartUtc = "";
             try
             {
-                tt = FormatICalDateTime(OriginalDate.ToUniversalTime()) + "Z";//20191122T110000Z
+                originalStartUtc = FormatICalDateTime(OriginalDate.ToUniversalTime()) + "Z";//20191122T110000Z
                 string _Url = Rest.Urls.appointmentAppIDFromExternalID.Replace("@externalid", externalid);
                 Globals.ThisAddIn.Log.LogMessage($"Start fetching lanveRia server GetAppIDFromExternalID for Id {externalid} and API {_Url}");
                 var AppoIds = UL.Action.GetReccurenceParentIDFromExternalID(_Url, "GET", CalId) as UL.Responses.AppointmentCollections;
@@ -934,8 +934,8 @@ namespace OutlookPlugin.Framework.BL
                 for (int index = 0; index <= AppoIds.lanveRia.Count - 1; index++)
                 {
                     act_lanveRiaguid = AppoIds.lanveRia[index].ID;
-                    UL.Action.SetSyncKeysTransaction(a, OriginalDate, AppoIds.lanveRia[index], tt, string.Empty, string.Empty);
-                    Sync(a, "PUT", true, tt, act_lanveRiaguid, index == AppoIds.lanveRia.Count - 1);
+                    UL.Action.SetSyncKeysTransaction(a, OriginalDate, AppoIds.lanveRia[index], originalStartUtc, string.Empty, string.Empty);
+                    Sync(a, "PUT", true, originalStartUtc, act_lanveRiaguid, index == AppoIds.lanveRia.Count - 1);
                 }
             }
             catch (System.Exception ex)
@@ -1099,12 +1099,12 @@ namespace OutlookPlugin.Framework.BL
             DataRow[] drs = tbl.Select("entryid='" + calId + "'" + (OnlyActivSyncFolders ? " and enabled = 'True'" : ""));
             if (drs.Length > 0)
             {
-                string hhh = drs[0]["folderentryid"].ToString();
+                string folderEntryId = drs[0]["folderentryid"].ToString();
                 using (ComObjectWrapper<NameSpace> session = Globals.ThisAddIn.Application.Session.WithComCleanup())
                 {
                     try
                     {
-                        return session.Resource.GetFolderFromID(hhh, null);
+                        return session.Resource.GetFolderFromID(folderEntryId, null);
                     }
                     catch (System.Exception)
                     {
@@ -1342,9 +1342,9 @@ namespace OutlookPlugin.Framework.BL
                 if (app == null && lanveRiaAppt.ExternalID.Contains("_") && (lanveRiaAppt.ExternalID.Length - lanveRiaAppt.ExternalID.IndexOf("_") - 1) == 16)
                 {
                     Reccurenceid_ = Convert.ToString(lanveRiaAppt.RecurrenceID);
-                    var strrr_ = lanveRiaAppt.ExternalID.Substring(0, (lanveRiaAppt.ExternalID.Length - (lanveRiaAppt.ExternalID.Length - lanveRiaAppt.ExternalID.IndexOf("_")))).ToString();
+                    var seriesExternalId = lanveRiaAppt.ExternalID.Substring(0, (lanveRiaAppt.ExternalID.Length - (lanveRiaAppt.ExternalID.Length - lanveRiaAppt.ExternalID.IndexOf("_")))).ToString();
                     lanveRiaAppt_ = lanveRiaAppt;
-                    app = FindAppointmentByID(strrr_, lanveRiaAppt.CalendarID.ToString()).WithComCleanup().Resource;
+                    app = FindAppointmentByID(seriesExternalId, lanveRiaAppt.CalendarID.ToString()).WithComCleanup().Resource;
                 }
 
                 if (app == null)
@@ -1635,12 +1635,12 @@ namespace OutlookPlugin.Framework.BL
                 {
                     Microsoft.Office.Interop.Outlook.MAPIFolder folderApoItem = null;
                     lanveRia lanveriafolder = null;
-                    AppointmentlanveRia aoj = null;
+                    AppointmentlanveRia appointmentlanveRia = null;
                     if (!isexception)
                     {
                         folderApoItem = (MAPIFolder)apoItem.Parent;
                         lanveriafolder = GetlanveRiaFolderByMapiFolderId(folderApoItem.WithComCleanup().Resource.EntryID);
-                        aoj = GetAppointment(apoItem.WithComCleanup().Resource, lanveriafolder.FolderId.ToString(), Verb == "DELETE");                        
+                        appointmentlanveRia = GetAppointment(apoItem.WithComCleanup().Resource, lanveriafolder.FolderId.ToString(), Verb == "DELETE");                        
                     }
 
                     if (isexception)
@@ -1652,48 +1652,48 @@ namespace OutlookPlugin.Framework.BL
                         {
                             folderApoItem = (MAPIFolder)folderApoItem_.Parent;
                             lanveriafolder = GetlanveRiaFolderByMapiFolderId(folderApoItem.WithComCleanup().Resource.EntryID);
-                            aoj = GetAppointment(apoItem.WithComCleanup().Resource, lanveriafolder.FolderId.ToString(), Verb == "DELETE");
-                            aoj.recurrenceid = reccurenceparentid;
-                            aoj.recurrenceparentid = reccurenceparentid;
+                            appointmentlanveRia = GetAppointment(apoItem.WithComCleanup().Resource, lanveriafolder.FolderId.ToString(), Verb == "DELETE");
+                            appointmentlanveRia.recurrenceid = reccurenceparentid;
+                            appointmentlanveRia.recurrenceparentid = reccurenceparentid;
                             // The occurrence id becomes the item GUID plus "_" plus reccurenceid.
                             // This is skipped when the GUID already holds the master GUID with
                             // that suffix.
                             if (apoItem.ItemProperties["GUID"] != null && folderApoItem_.ItemProperties["GUID"] != null && !(apoItem.ItemProperties["GUID"].Value.ToString().Contains(folderApoItem_.ItemProperties["GUID"].Value.ToString()
                                    + "_" + reccurenceid)))
                             {
-                                aoj.lanveRiaGuid = apoItem.ItemProperties["GUID"].Value.ToString() + "_" + reccurenceid;
-                                aoj.appointmentid = aoj.lanveRiaGuid;
+                                appointmentlanveRia.lanveRiaGuid = apoItem.ItemProperties["GUID"].Value.ToString() + "_" + reccurenceid;
+                                appointmentlanveRia.appointmentid = appointmentlanveRia.lanveRiaGuid;
                             }
                         }
                         else
                         {
                             folderApoItem.ReleaseComObject();
                             lanveriafolder.ReleaseComObject();
-                            aoj.ReleaseComObject();
+                            appointmentlanveRia.ReleaseComObject();
                             return;                           
                         }
                     }
 
                     Globals.ThisAddIn.Log.LogMessage(string.Format("API calling for Action {3} CalendarSync for Calendarid:{0} Start:{1} Description:{2}", lanveriafolder.FolderId, apoItem.Start, apoItem.Subject, Verb));
                     string jsonStr = string.Empty;
-                    bool retryActionWithPOST = ((bool)OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, aoj, folderApoItem, isexception ? Convert.ToString(aoj.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(aoj.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), false, false, out jsonStr));
-                    string strHelp = string.Format(Convert.ToString(Convert.ToString("<response><id></id><status>200</status><statusmsg>ID {0} does not exist!</statusmsg></response>")), isexception ? Convert.ToString(aoj.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(aoj.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value));
+                    bool retryActionWithPOST = ((bool)OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, appointmentlanveRia, folderApoItem, isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), false, false, out jsonStr));
+                    string strHelp = string.Format(Convert.ToString(Convert.ToString("<response><id></id><status>200</status><statusmsg>ID {0} does not exist!</statusmsg></response>")), isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value));
                     //Check if transaction was not successful then applicate the second trial
                     if (jsonStr.Contains("</statusmsg>") && strHelp.Contains("</statusmsg>") && jsonStr.Substring(0, jsonStr.IndexOf("</statusmsg>")).Equals(strHelp.Substring(0, strHelp.IndexOf("</statusmsg>"))))
                     {
                         Verb = "POST";
                         jsonStr = string.Empty;
-                        string ssss = aoj.lanveRiaGuid;
+                        string appointmentGuid = appointmentlanveRia.lanveRiaGuid;
                         Globals.ThisAddIn.Log.LogMessage($"Second Try with POST because exixsting OL app not in lanveRia >> API calling for Action  {Verb} ,Api name {Rest.Urls.appointmentSync}");
-                        if (retryActionWithPOST = ((bool)OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, aoj, folderApoItem, isexception ? aoj.lanveRiaGuid.ToString() : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(aoj.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), true, false, out jsonStr)) && !isexception)
+                        if (retryActionWithPOST = ((bool)OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, appointmentlanveRia, folderApoItem, isexception ? appointmentlanveRia.lanveRiaGuid.ToString() : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), true, false, out jsonStr)) && !isexception)
                         {
-                            Globals.ThisAddIn.Log.LogMessage($"Appointment not needed!*** ID:{ssss} Start:{apoItem.Start} End:{apoItem.End} Description:{apoItem.Subject}");
+                            Globals.ThisAddIn.Log.LogMessage($"Appointment not needed!*** ID:{appointmentGuid} Start:{apoItem.Start} End:{apoItem.End} Description:{apoItem.Subject}");
                         }
                     }
 								
                     folderApoItem.ReleaseComObject();
                     lanveriafolder.ReleaseComObject();
-                    aoj.ReleaseComObject();
+                    appointmentlanveRia.ReleaseComObject();
                 }
                 return;
             }
