@@ -139,7 +139,7 @@ namespace OutlookPlugin.Framework.BL
             try
             {
                 RecurrenceRule = lanveRiaAppt.RecurrenceRule.ToString();
-                Globals.ThisAddIn.Log.LogMessage($"{string.Format("Set Reccourance for Item {0}", RecurrenceRule)}");
+                Globals.ThisAddIn.Log.LogMessage(string.Format("Set Reccourance for Item {0}", RecurrenceRule));
                 verifyvalue = "DTSTART";
 
                 if (RecurrenceRule.Contains(verifyvalue))
@@ -197,7 +197,7 @@ namespace OutlookPlugin.Framework.BL
                         case "HOURLY":
                             // An hourly rule returns null. AddAppointment then marks the item and
                             // deletes it.
-                            Globals.ThisAddIn.Log.LogMessage($"{string.Format("Stündliche Serientermine werden in Outlook nicht unterstützt.\r\nTermin wird in Outlook nicht erstellt.")}");
+                            Globals.ThisAddIn.Log.LogMessage("Stündliche Serientermine werden in Outlook nicht unterstützt.\r\nTermin wird in Outlook nicht erstellt.");
                             return null;
                         case "DAILY": { objRP.RecurrenceType = OlRecurrenceType.olRecursDaily;
                                 // A daily rule limited to weekdays with an interval of at most 1
@@ -298,7 +298,7 @@ namespace OutlookPlugin.Framework.BL
                             // null makes the caller delete the item.
                             if (dtParsed < objRP.PatternStartDate)
                             {
-                                Globals.ThisAddIn.Log.LogMessage($"{string.Format("Serientermin >> Das Ende liegt vor dem Beginn.\r\nTermin wird in Outlook nicht erstellt.")}");
+                                Globals.ThisAddIn.Log.LogMessage("Serientermin >> Das Ende liegt vor dem Beginn.\r\nTermin wird in Outlook nicht erstellt.");
                                 return null;
                             }
                             else
@@ -620,7 +620,7 @@ namespace OutlookPlugin.Framework.BL
                             catch (System.Exception ex)
                             {
                                 var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
-                                Globals.ThisAddIn.Log.LogMessage($"{string.Format("Error: GetIcsReccourancestring ExceptionsLoop")}" + strMessage);
+                                Globals.ThisAddIn.Log.LogMessage("Error: GetIcsReccourancestring ExceptionsLoop" + strMessage);
                             }
                         }
                         // Removes the trailing comma after the last EXDATE value.
@@ -632,7 +632,7 @@ namespace OutlookPlugin.Framework.BL
             catch (System.Exception ex)
             {
                 var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
-                Globals.ThisAddIn.Log.LogMessage($"{string.Format("GetIcsReccourancestring is crashed ")}" + strMessage);
+                Globals.ThisAddIn.Log.LogMessage("GetIcsReccourancestring is crashed " + strMessage);
                 // On failure the rule built so far is returned, which is at least "RRULE:".
                 // GetAppointment then appends its missing marker to that bare prefix.
                 return ret;
@@ -641,42 +641,42 @@ namespace OutlookPlugin.Framework.BL
             {
                 if (p != null && Marshal.IsComObject(p))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:p (reccurence pattern)"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:p (reccurence pattern)");
                     Marshal.ReleaseComObject(p);
                     p = null;
                 }
 
                 if (apptItem != null && Marshal.IsComObject(apptItem))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:apptItem"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:apptItem");
                     Marshal.ReleaseComObject(apptItem);
                     apptItem = null;
                 }
 
                 if (exceptions != null && Marshal.IsComObject(exceptions))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:exceptions"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:exceptions");
                     Marshal.ReleaseComObject(exceptions);
                     exceptions = null;
                 }
 
                 if (appt != null && Marshal.IsComObject(appt))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:exception"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:exception");
                     Marshal.ReleaseComObject(appt);
                     appt = null;
                 }
 
                 if (objFolder != null && Marshal.IsComObject(objFolder))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:folder"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:folder");
                     Marshal.ReleaseComObject(objFolder);
                     objFolder = null;
                 }
 
                 if (objOutlook != null && Marshal.IsComObject(objOutlook))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:application"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:application");
                     Marshal.ReleaseComObject(objOutlook);
                     objOutlook = null;
                 }
@@ -847,41 +847,41 @@ namespace OutlookPlugin.Framework.BL
             {
                 if (item != null && Marshal.IsComObject(item))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:item"))}");
+                    Globals.ThisAddIn.Log.LogMessage("ExceptionFromlanveRiaToOutlook: ReleaseComObject:item");
                     Marshal.ReleaseComObject(item);
                     item = null;
                 }
 
                 if (objOutlookAppointment != null && Marshal.IsComObject(objOutlookAppointment))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:appItem"))}");
+                    Globals.ThisAddIn.Log.LogMessage("ExceptionFromlanveRiaToOutlook: ReleaseComObject:appItem");
                     Marshal.ReleaseComObject(objOutlookAppointment);
                     objOutlookAppointment = null;
                 }
 
                 if (calendarItems != null && Marshal.IsComObject(calendarItems))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:calendarItems"))}");
+                    Globals.ThisAddIn.Log.LogMessage("ExceptionFromlanveRiaToOutlook: ReleaseComObject:calendarItems");
                     Marshal.ReleaseComObject(calendarItems);
                     calendarItems = null;
                 }
 
                 if (restrictedItems != null && Marshal.IsComObject(restrictedItems))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("ExceptionFromlanveRiaToOutlook: ReleaseComObject:restrictedItems"))}");
+                    Globals.ThisAddIn.Log.LogMessage("ExceptionFromlanveRiaToOutlook: ReleaseComObject:restrictedItems");
                     Marshal.ReleaseComObject(restrictedItems);
                     restrictedItems = null;
                 }
 
                 if (objFolder != null && Marshal.IsComObject(objFolder))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:folder"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:folder");
                     Marshal.ReleaseComObject(objFolder);
                 }
 
                 if (objOutlook != null && Marshal.IsComObject(objOutlook))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{(string.Format("GetIcsRecurString: ReleaseComObject:application"))}");
+                    Globals.ThisAddIn.Log.LogMessage("GetIcsRecurString: ReleaseComObject:application");
                     Marshal.ReleaseComObject(objOutlook);
                 }
             }
@@ -1579,7 +1579,7 @@ namespace OutlookPlugin.Framework.BL
                 // Items that Exchange re-created are never sent.
                 if (apoItem != null && !string.IsNullOrWhiteSpace(apoItem.Body) && (apoItem.Body.Contains("Exchange Server re-created a meeting that was missing from your calendar")))
                 {
-                    Globals.ThisAddIn.Log.LogMessage($"{string.Format("Sync")} " + $"*** WARNING *** re-created Items from Exchange skipped {(apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : "")} " +
+                    Globals.ThisAddIn.Log.LogMessage("Sync " + $"*** WARNING *** re-created Items from Exchange skipped {(apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : "")} " +
                     $"API calling for Body {apoItem.Body} CalendarSync for Organizer:{apoItem.Organizer} Start:{apoItem.Start} Description:{apoItem.Subject} RequiredAttendees:{apoItem.RequiredAttendees}");
                     return;
                 }
@@ -1620,7 +1620,7 @@ namespace OutlookPlugin.Framework.BL
                                 catch (System.Exception ex)
                                 {
                                     var strMessage2 = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
-                                    Globals.ThisAddIn.Log.LogMessage($"{string.Format("Sync Error LoopItemProperties {0} ", apoItem == null ? "" : apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : "")}" + strMessage2);
+                                    Globals.ThisAddIn.Log.LogMessage(string.Format("Sync Error LoopItemProperties {0} ", apoItem == null ? "" : apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : "") + strMessage2);
                                 }
                             }
                         }
@@ -1677,7 +1677,7 @@ namespace OutlookPlugin.Framework.BL
                     Globals.ThisAddIn.Log.LogMessage(string.Format("API calling for Action {3} CalendarSync for Calendarid:{0} Start:{1} Description:{2}", lanveriafolder.FolderId, apoItem.Start, apoItem.Subject, Verb));
                     string jsonStr = string.Empty;
                     bool retryActionWithPOST = ((bool)OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, appointmentlanveRia, folderApoItem, isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), false, false, out jsonStr));
-                    string strHelp = string.Format(Convert.ToString(Convert.ToString("<response><id></id><status>200</status><statusmsg>ID {0} does not exist!</statusmsg></response>")), isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value));
+                    string strHelp = string.Format("<response><id></id><status>200</status><statusmsg>ID {0} does not exist!</statusmsg></response>", isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value));
                     //Check if transaction was not successful then applicate the second trial
                     if (jsonStr.Contains("</statusmsg>") && strHelp.Contains("</statusmsg>") && jsonStr.Substring(0, jsonStr.IndexOf("</statusmsg>")).Equals(strHelp.Substring(0, strHelp.IndexOf("</statusmsg>"))))
                     {
@@ -1700,7 +1700,7 @@ namespace OutlookPlugin.Framework.BL
             catch (System.Exception ex)
             {
                 var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
-                Globals.ThisAddIn.Log.LogMessage($"{string.Format("Sync Error {0} ",(apoItem == null ? "" : apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : ""))}" + strMessage);
+                Globals.ThisAddIn.Log.LogMessage(string.Format("Sync Error {0} ",(apoItem == null ? "" : apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : "")) + strMessage);
                 return;
             }
             finally

@@ -105,7 +105,7 @@ namespace OutlookPlugin.Framework.UL
                     {
                         string logmessage = (ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true") ? "Message:" + e.Message.ToString() + Environment.NewLine + "StackTrace:" + e.StackTrace.ToString() + Environment.NewLine + "Exception:" + e.ToString() : e.Message.ToString();
                         Globals.ThisAddIn.Log.LogMessage(String.Format("Seems incorrect calendar folder. '{0}'", olname) + Environment.NewLine + logmessage);
-                        MessageBox.Show(String.Format("Sync Outlook Kalender '{0}' ", olname) + e.Message, String.Format("Sync Outlook"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(String.Format("Sync Outlook Kalender '{0}' ", olname) + e.Message, "Sync Outlook", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         ThisAddIn.AppSyncIsLocked = false;
                         Globals.ThisAddIn.Log.LogMessage("Uploadflag is active, Sync is locked (Action == UploadMappedCalenders Problem with Folder):" + ThisAddIn.AppSyncIsLocked.ToString());
                         return "false";
@@ -176,7 +176,7 @@ namespace OutlookPlugin.Framework.UL
                             et_app.ReleaseComObject();
                         }
                     }
-                    Globals.ThisAddIn.Log.LogMessage(String.Format("UploadMappedCalenders: FinalReleaseComObject"));
+                    Globals.ThisAddIn.Log.LogMessage("UploadMappedCalenders: FinalReleaseComObject");
                     // Each mapped folder's COM reference is fully released before the next row is
                     // processed.
                     if (theFolder != null && System.Runtime.InteropServices.Marshal.IsComObject(theFolder))
