@@ -40,7 +40,7 @@ namespace OutlookPlugin.Tests
         {
             TestEnvironment.Reset();
             CreateLogFiles.CreateLogFiles log = new CreateLogFiles.CreateLogFiles();
-            typeof(CreateLogFiles.CreateLogFiles).GetField("sErrorTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(log, DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
+            typeof(CreateLogFiles.CreateLogFiles).GetField("sLogDate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(log, DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
             string line = "line " + Guid.NewGuid();
 
             log.LogMessage(line);
