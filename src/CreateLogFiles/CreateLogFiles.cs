@@ -25,7 +25,7 @@ namespace CreateLogFiles
 
             // The file date is taken again for every line (LogMessage), so an instance kept past
             // midnight writes to the new day's file.
-            sLogFormat = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToLongTimeString().ToString() + " ==> ";
+            sLogFormat = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + " ==> ";
 
             sLogDate = DateTime.Now.ToString("yyyyMMdd");
         }
@@ -42,7 +42,7 @@ namespace CreateLogFiles
                 // read on every call.
                 if (!OutlookPlugin.ThisAddIn.reg_loginfo && !OutlookPlugin.ThisAddIn.reg_advancedlogging) return;
 
-                sLogFormat = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToString("HH:mm:ss.fff") + " ==> ";
+                sLogFormat = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToString("HH:mm:ss.fff") + " ==> ";
 
                 // The lock is static, so all instances share it and lines written from different
                 // threads do not interleave within the same file.

@@ -292,15 +292,13 @@ namespace OutlookPlugin
 
                 if (OutputAsJson && !GetLastVersionOnly)
                 {
-                    retval = text;
-                    return retval;
+                    return text;
                 }
 
                 PluginVersion vJson = JsonConvert.DeserializeObject<PluginVersion>(text);
                 if (vJson == null || vJson.changelog.Count <= 0)
                 {
-                    retval = string.Empty;
-                    return retval;
+                    return string.Empty;
                 }
 
                 if (GetLastVersionOnly)
@@ -364,7 +362,7 @@ namespace OutlookPlugin
                     TaskScheduler.FromCurrentSynchronizationContext()
                 );
 
-                DialogResult result = MessageBox.Show(MessageForm, "Aktuell läuft noch eine Synchronisation!\nOutlook wird um 15 Sekunden verzögert und automatisch beendet damit diese fertig ist!", $"Outlook beenden",
+                DialogResult result = MessageBox.Show(MessageForm, "Aktuell läuft noch eine Synchronisation!\nOutlook wird um 15 Sekunden verzögert und automatisch beendet damit diese fertig ist!", "Outlook beenden",
                                                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                 while ((DateTime.Now - stopTime).TotalSeconds < 15)
@@ -412,17 +410,15 @@ namespace OutlookPlugin
 
         private void LanveRiaScheduler_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            var cancelled = e.Cancelled;
         }
 
         private long WorkerResult(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs e)
         {
-            long result = 0;
             if (worker.CancellationPending)
             {
                 e.Cancel = true;
             }
-            return result;
+            return 0;
         }
 
         private void LanveRiaScheduler_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
@@ -559,8 +555,8 @@ namespace OutlookPlugin
                     }
                     catch (Exception ex)
                     {
-                        string errormsg = reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString()
-                                                                                             : ex.Message.ToString();
+                        string errormsg = reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString()
+                                                                                             : ex.Message;
                         Globals.ThisAddIn.Log.LogMessage("Error in lanveRiaScheduler_DoWork :" + errormsg);
                         AppQuitIsLocked = false;
                     }
@@ -568,9 +564,9 @@ namespace OutlookPlugin
             }
             catch (Exception ex)
             {
-                string errormsg = reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString()
-                                                                                     : ex.Message.ToString();
-                Globals.ThisAddIn.Log.LogMessage("Error in lanveRiaScheduler_DoWork :" + errormsg); ;
+                string errormsg = reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString()
+                                                                                     : ex.Message;
+                Globals.ThisAddIn.Log.LogMessage("Error in lanveRiaScheduler_DoWork :" + errormsg);
             }
         }
 
@@ -637,7 +633,7 @@ namespace OutlookPlugin
             }
             catch (Exception ex)
             {
-                string errormsg = reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString()
+                string errormsg = reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString()
                                                                                      : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage(string.Format("ERROR: ReplaceAppointmentPlaceholders Type:{2} String:{1} returns {0}", errormsg, placeholder_, placeholderdescription));
                 retval = string.Empty;

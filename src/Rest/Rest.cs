@@ -35,7 +35,7 @@ namespace Rest
         }
         public string HeaderName(int Index)
         {
-            return (_name[Index].ToString());
+            return (_name[Index]);
         }
         public void Add(string Name, string Value)
         {
@@ -117,9 +117,9 @@ namespace Rest
 
                  // Advanced logging adds the stack trace and full exception text; otherwise only
                  // the message is logged.
-                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine
-                 + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine
-                 + "Exception:" + ex.ToString() : ex.Message.ToString();
+                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine
+                 + "StackTrace:" + ex.StackTrace + Environment.NewLine
+                 + "Exception:" + ex.ToString() : ex.Message;
                  OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi GetResponse(string Url, string ContentType, string Method, Header ApiHeader):"+ String.Format("Proxy:{0} Adress:{1} Port:{2} ", OutlookPlugin.ThisAddIn.reg_proxyisactive, OutlookPlugin.ThisAddIn.reg_proxyaddress, OutlookPlugin.ThisAddIn.reg_proxyport)+exception);
 
                  apiResponse = ex.Message;
@@ -153,9 +153,9 @@ namespace Rest
              }
              catch (Exception ex)
              {
-                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine
-                 + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine
-                 + "Exception:" + ex.ToString() : ex.Message.ToString();
+                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine
+                 + "StackTrace:" + ex.StackTrace + Environment.NewLine
+                 + "Exception:" + ex.ToString() : ex.Message;
                  OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi GetResponse(string Url, string ContentType, string Method,Header ApiHeader, out string ResponseHeaderValue) :" + String.Format("Proxy:{0} Adress: {1} Port: {2} ", OutlookPlugin.ThisAddIn.reg_proxyisactive, OutlookPlugin.ThisAddIn.reg_proxyaddress, OutlookPlugin.ThisAddIn.reg_proxyport) + exception);
              }
              return apiResponse;
@@ -185,9 +185,9 @@ namespace Rest
                      // The log line reads fields by position (0, 1, 5, 6), so the collection must
                      // hold at least seven entries or this line throws inside the handler.
                      OutlookPlugin.Globals.ThisAddIn.Log.LogMessage(String.Format("Error (WebExeption) CalendarSync for Appointment:{0} Calendarid:{1} Start:{2} Description:{3} URL:{4}", FieldCollections[0], FieldCollections[5], FieldCollections[1], FieldCollections[6], Url));
-                     var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + eu.Message.ToString() + Environment.NewLine
-                    + "StackTrace:" + eu.StackTrace.ToString() + Environment.NewLine
-                    + "Exception:" + eu.ToString() : eu.Message.ToString();
+                     var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + eu.Message + Environment.NewLine
+                    + "StackTrace:" + eu.StackTrace + Environment.NewLine
+                    + "Exception:" + eu.ToString() : eu.Message;
                      OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi GetResponse WebException(string Url, string Method, Header ApiHeader, NameValueCollection FieldCollections) :" + String.Format("Proxy:{0} Adress:{1} Port:{2} ", OutlookPlugin.ThisAddIn.reg_proxyisactive, OutlookPlugin.ThisAddIn.reg_proxyaddress, OutlookPlugin.ThisAddIn.reg_proxyport) + exception);
                      // When the server answered, its Error header is returned; when no response
                      // arrived, the exception message is returned instead.
@@ -196,9 +196,9 @@ namespace Rest
                  catch (System.Exception e)
                  {
                      OutlookPlugin.Globals.ThisAddIn.Log.LogMessage(String.Format("Error (Exeption) CalendarSync for Appointment:{0} Calendarid:{1} Start:{2} Description:{3} URL:{4}", FieldCollections[0], FieldCollections[5], FieldCollections[1], FieldCollections[6], Url));
-                     var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + e.Message.ToString() + Environment.NewLine
-                 + "StackTrace:" + e.StackTrace.ToString() + Environment.NewLine
-                 + "Exception:" + e.ToString() : e.Message.ToString();
+                     var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + e.Message + Environment.NewLine
+                 + "StackTrace:" + e.StackTrace + Environment.NewLine
+                 + "Exception:" + e.ToString() : e.Message;
                      OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi GetResponse Exception (string Url, string Method, Header ApiHeader, NameValueCollection FieldCollections):" + String.Format("Proxy:{0} Adress:{1} Port:{2} ", OutlookPlugin.ThisAddIn.reg_proxyisactive, OutlookPlugin.ThisAddIn.reg_proxyaddress, OutlookPlugin.ThisAddIn.reg_proxyport) + exception);
                      return e.ToString();
                  }
@@ -226,9 +226,9 @@ namespace Rest
              }
              catch (Exception ex)
              {
-                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine
-                  + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine
-                  + "Exception:" + ex.ToString() : ex.Message.ToString();
+                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine
+                  + "StackTrace:" + ex.StackTrace + Environment.NewLine
+                  + "Exception:" + ex.ToString() : ex.Message;
                  OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi GetResponse(string Url, string ContentType, string Method, Header ApiHeader, string Data) :" + String.Format("Proxy:{0} Adress:{1} Port:{2} ", OutlookPlugin.ThisAddIn.reg_proxyisactive, OutlookPlugin.ThisAddIn.reg_proxyaddress, OutlookPlugin.ThisAddIn.reg_proxyport) + exception);
              }
              return apiResponse;
@@ -249,9 +249,9 @@ namespace Rest
              }
              catch (Exception ex)
              {
-                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine
-                    + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine
-                    + "Exception:" + ex.ToString() : ex.Message.ToString();
+                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine
+                    + "StackTrace:" + ex.StackTrace + Environment.NewLine
+                    + "Exception:" + ex.ToString() : ex.Message;
                  OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi GetResponse(string Url, string ContentType, string Method, string Data) :"+ String.Format("Proxy:{0} Adress:{1} Port:{2} ", OutlookPlugin.ThisAddIn.reg_proxyisactive, OutlookPlugin.ThisAddIn.reg_proxyaddress, OutlookPlugin.ThisAddIn.reg_proxyport) + exception);
 
              }
@@ -300,9 +300,9 @@ namespace Rest
              }
              catch (Exception ex)
              {
-                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine
-                 + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine
-                 + "Exception:" + ex.ToString() : ex.Message.ToString();
+                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine
+                 + "StackTrace:" + ex.StackTrace + Environment.NewLine
+                 + "Exception:" + ex.ToString() : ex.Message;
                  OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi CreateRequest :" + exception);
 
                  // On failure the partly built request is still returned, and the caller's
@@ -329,9 +329,9 @@ namespace Rest
              }
              catch (Exception ex)
              {
-                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine
-                 + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine
-                 + "Exception:" + ex.ToString() : ex.Message.ToString();
+                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine
+                 + "StackTrace:" + ex.StackTrace + Environment.NewLine
+                 + "Exception:" + ex.ToString() : ex.Message;
                  OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi CreateRequest :" + exception);
                  return request;
              }
@@ -357,9 +357,9 @@ namespace Rest
              }
              catch (Exception ex)
              {
-                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine
-                                     + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine
-                                     + "Exception:" + ex.ToString() : ex.Message.ToString();
+                 var exception = OutlookPlugin.ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine
+                                     + "StackTrace:" + ex.StackTrace + Environment.NewLine
+                                     + "Exception:" + ex.ToString() : ex.Message;
                  OutlookPlugin.Globals.ThisAddIn.Log.LogMessage("Error in CalendarSync.Framework.BL.RestApi CreateRequest :"+exception);
                  return request;
              }

@@ -35,7 +35,7 @@ namespace OutlookPlugin.Framework.BL
                 clsApp.end = a.End.ToString("yyyy-MM-dd HH:mm");
                 clsApp.startutc = a.StartUTC.ToString("yyyy-MM-dd HH:mm");
                 clsApp.endutc = a.EndUTC.ToString("yyyy-MM-dd HH:mm");
-                clsApp.calendarid = CalId.ToString();
+                clsApp.calendarid = CalId;
                 clsApp.summary = a.Subject;
                 clsApp.description = a.Body;
                 clsApp.recurrencerule = null;
@@ -81,7 +81,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                string strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
+                string strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage("Failed to update appointment Summary:" + clsApp.summary + ", Start:" + clsApp.start + " " + strMessage);
             }
             // On failure, the partly filled object is still returned. Callers get whatever fields
@@ -291,7 +291,6 @@ namespace OutlookPlugin.Framework.BL
                     // COUNT takes precedence over UNTIL. UNTIL is used only when COUNT is absent.
                     if (lstOut.ContainsKey("UNTIL") && !lstOut.ContainsKey("COUNT"))
                     {
-                        var strUtil = Convert.ToString(lstOut["UNTIL"]).Contains("T000000Z");
                         if (DateTime.TryParseExact(Convert.ToString(lstOut["UNTIL"]), "yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture, DateTimeStyles.None, out dtParsed))
                         {
                             // An UNTIL earlier than the pattern start cannot be stored. Returning
@@ -340,7 +339,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage("ERROR: SetReccouranceForObject is crashed " + strMessage);
                 return null;
             }
@@ -619,7 +618,7 @@ namespace OutlookPlugin.Framework.BL
                             }
                             catch (System.Exception ex)
                             {
-                                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
+                                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                                 Globals.ThisAddIn.Log.LogMessage("Error: GetIcsReccourancestring ExceptionsLoop" + strMessage);
                             }
                         }
@@ -631,7 +630,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage("GetIcsReccourancestring is crashed " + strMessage);
                 // On failure the rule built so far is returned, which is at least "RRULE:".
                 // GetAppointment then appends its missing marker to that bare prefix.
@@ -761,7 +760,7 @@ namespace OutlookPlugin.Framework.BL
                     calendarItems = objFolder.Items;
                     calendarItems.Sort("[Start]");
                     calendarItems.IncludeRecurrences = true;
-                    restrictedItems = (Items)calendarItems.Restrict(tmpString);
+                    restrictedItems = calendarItems.Restrict(tmpString);
                     item = restrictedItems.GetFirst();
                     do
                     {
@@ -839,7 +838,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage($"ERROR: ExceptionFromlanveRiaToOutlook returns:{strMessage}");
                 return;
             }
@@ -905,7 +904,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage($"ERROR: DeleteExceptionFromOutlookTolanveRia returns:{strMessage}");
             }
         }
@@ -940,7 +939,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage($"ERROR: ExceptionFromOutlookTolanveRia returns:{strMessage}");
             }
         }
@@ -967,7 +966,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage($"ERROR: GetSyncKeysTransactions returns:{strMessage}");
                 return null;
             }
@@ -1095,7 +1094,6 @@ namespace OutlookPlugin.Framework.BL
         /// </summary>
         public static MAPIFolder GetMapiFolderBylanveRiaFolderId(string calId, bool OnlyActivSyncFolders = false)
         {
-            lanveRia lanveRiaFolder = new lanveRia();
             DataRow[] drs = tbl.Select("entryid='" + calId + "'" + (OnlyActivSyncFolders ? " and enabled = 'True'" : ""));
             if (drs.Length > 0)
             {
@@ -1134,7 +1132,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage("Error GetlanveRiaFolderByMapiFolderId " + MapiFolderEntryId + " " + strMessage);
                 return lanveRiaFolder;
             }
@@ -1342,7 +1340,7 @@ namespace OutlookPlugin.Framework.BL
                 if (app == null && lanveRiaAppt.ExternalID.Contains("_") && (lanveRiaAppt.ExternalID.Length - lanveRiaAppt.ExternalID.IndexOf("_") - 1) == 16)
                 {
                     Reccurenceid_ = Convert.ToString(lanveRiaAppt.RecurrenceID);
-                    var seriesExternalId = lanveRiaAppt.ExternalID.Substring(0, (lanveRiaAppt.ExternalID.Length - (lanveRiaAppt.ExternalID.Length - lanveRiaAppt.ExternalID.IndexOf("_")))).ToString();
+                    var seriesExternalId = lanveRiaAppt.ExternalID.Substring(0, (lanveRiaAppt.ExternalID.Length - (lanveRiaAppt.ExternalID.Length - lanveRiaAppt.ExternalID.IndexOf("_"))));
                     lanveRiaAppt_ = lanveRiaAppt;
                     app = FindAppointmentByID(seriesExternalId, lanveRiaAppt.CalendarID.ToString()).WithComCleanup().Resource;
                 }
@@ -1352,7 +1350,7 @@ namespace OutlookPlugin.Framework.BL
                     Globals.ThisAddIn.Log.LogMessage(string.Format("folderapp == null for lanveRiaAppt.ExternalID ={0}", lanveRiaAppt.ExternalID));
                     // A new item is created in the mapped folder when neither the item nor its
                     // master exists.
-                    app = (AppointmentItem)((Items)folderAddAppointments.Items).Add(OlItemType.olAppointmentItem);
+                    app = (AppointmentItem)folderAddAppointments.Items.Add(OlItemType.olAppointmentItem);
                     System.Object appoint = Globals.ThisAddIn.Application.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olAppointmentItem);
                     appoint.ReleaseComObject();
                     if (updateApp)
@@ -1533,7 +1531,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage("Failed to AddAppointment (CalendarSync.Framework.BL.outlook) " + strMessage);
                 return false;
             }
@@ -1584,7 +1582,7 @@ namespace OutlookPlugin.Framework.BL
                     return;
                 }
 
-                if (ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true")
+                if (ThisAddIn.reg_advancedlogging)
                 {
                     try
                     {
@@ -1619,7 +1617,7 @@ namespace OutlookPlugin.Framework.BL
                                 }
                                 catch (System.Exception ex)
                                 {
-                                    var strMessage2 = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                                    var strMessage2 = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                                     Globals.ThisAddIn.Log.LogMessage(string.Format("Sync Error LoopItemProperties {0} ", apoItem == null ? "" : apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : "") + strMessage2);
                                 }
                             }
@@ -1627,7 +1625,7 @@ namespace OutlookPlugin.Framework.BL
                     }
                     catch (System.Exception ex)
                     {
-                        var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                        var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                         Globals.ThisAddIn.Log.LogMessage("Sync Error ADVANCED LOGGING:" + strMessage);
                     }
                 }
@@ -1676,7 +1674,7 @@ namespace OutlookPlugin.Framework.BL
 
                     Globals.ThisAddIn.Log.LogMessage(string.Format("API calling for Action {3} CalendarSync for Calendarid:{0} Start:{1} Description:{2}", lanveriafolder.FolderId, apoItem.Start, apoItem.Subject, Verb));
                     string jsonStr = string.Empty;
-                    bool retryActionWithPOST = ((bool)OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, appointmentlanveRia, folderApoItem, isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), false, false, out jsonStr));
+                    bool retryActionWithPOST = (OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, appointmentlanveRia, folderApoItem, isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), false, false, out jsonStr));
                     string strHelp = string.Format("<response><id></id><status>200</status><statusmsg>ID {0} does not exist!</statusmsg></response>", isexception ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value));
                     //Check if transaction was not successful then applicate the second trial
                     if (jsonStr.Contains("</statusmsg>") && strHelp.Contains("</statusmsg>") && jsonStr.Substring(0, jsonStr.IndexOf("</statusmsg>")).Equals(strHelp.Substring(0, strHelp.IndexOf("</statusmsg>"))))
@@ -1685,7 +1683,7 @@ namespace OutlookPlugin.Framework.BL
                         jsonStr = string.Empty;
                         string appointmentGuid = appointmentlanveRia.lanveRiaGuid;
                         Globals.ThisAddIn.Log.LogMessage($"Second Try with POST because exixsting OL app not in lanveRia >> API calling for Action  {Verb} ,Api name {Rest.Urls.appointmentSync}");
-                        if (retryActionWithPOST = ((bool)OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, appointmentlanveRia, folderApoItem, isexception ? appointmentlanveRia.lanveRiaGuid.ToString() : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), true, false, out jsonStr)) && !isexception)
+                        if (retryActionWithPOST = (OutlookPlugin.Framework.UL.Action.SyncOutlookToServer(Rest.Urls.appointmentSync, Verb, appointmentlanveRia, folderApoItem, isexception ? appointmentlanveRia.lanveRiaGuid.ToString() : Convert.ToString(apoItem.ItemProperties["GUID"] == null ? Convert.ToString(appointmentlanveRia.lanveRiaGuid) : apoItem.ItemProperties["GUID"].Value), true, false, out jsonStr)) && !isexception)
                         {
                             Globals.ThisAddIn.Log.LogMessage($"Appointment not needed!*** ID:{appointmentGuid} Start:{apoItem.Start} End:{apoItem.End} Description:{apoItem.Subject}");
                         }
@@ -1699,7 +1697,7 @@ namespace OutlookPlugin.Framework.BL
             }
             catch (System.Exception ex)
             {
-                var strMessage = ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true" ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                var strMessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage(string.Format("Sync Error {0} ",(apoItem == null ? "" : apoItem.GlobalAppointmentID != null ? apoItem.GlobalAppointmentID : "")) + strMessage);
                 return;
             }

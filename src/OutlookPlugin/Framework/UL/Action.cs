@@ -28,20 +28,15 @@ namespace OutlookPlugin.Framework.UL
 
         private static Header CreateHashHeaders(string PublicKey, string PrivateKey)
         {
-
-            string publickey = PublicKey;
-            string secretkey = PrivateKey;
-
-
             // A new GUID salt is made on every call, so each request carries a different
             // signature. The signature is the HMAC-SHA256 of the salt under the private key, sent
             // as Base64; a 32-byte hash always gives a 44-character string.
             string salt = Guid.NewGuid().ToString();
-            HMACSHA256 hmacsha256 = new HMACSHA256(Encoding.UTF8.GetBytes(secretkey));
+            HMACSHA256 hmacsha256 = new HMACSHA256(Encoding.UTF8.GetBytes(PrivateKey));
             string signature = Convert.ToBase64String(hmacsha256.ComputeHash(Encoding.UTF8.GetBytes(salt)));
 
             Header header = new Header();
-            header.Add("publickey", publickey);
+            header.Add("publickey", PublicKey);
             header.Add("salt", salt);
             header.Add("signature", signature);
 
@@ -99,11 +94,11 @@ namespace OutlookPlugin.Framework.UL
                     {
                         // A folder that cannot be opened aborts the whole upload and returns
                         // "false".
-                        theFolder = (MAPIFolder)Globals.ThisAddIn.Application.Session.GetFolderFromID(olfolderentryid);
+                        theFolder = Globals.ThisAddIn.Application.Session.GetFolderFromID(olfolderentryid);
                     }
                     catch (System.Exception e)
                     {
-                        string logmessage = (ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true") ? "Message:" + e.Message.ToString() + Environment.NewLine + "StackTrace:" + e.StackTrace.ToString() + Environment.NewLine + "Exception:" + e.ToString() : e.Message.ToString();
+                        string logmessage = ThisAddIn.reg_advancedlogging ? "Message:" + e.Message + Environment.NewLine + "StackTrace:" + e.StackTrace + Environment.NewLine + "Exception:" + e.ToString() : e.Message;
                         Globals.ThisAddIn.Log.LogMessage(String.Format("Seems incorrect calendar folder. '{0}'", olname) + Environment.NewLine + logmessage);
                         MessageBox.Show(String.Format("Sync Outlook Kalender '{0}' ", olname) + e.Message, "Sync Outlook", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         ThisAddIn.AppSyncIsLocked = false;
@@ -200,7 +195,7 @@ namespace OutlookPlugin.Framework.UL
             }
             catch (System.Exception ex)
             {
-                string logmessage = (ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true") ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                string logmessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage("ERROR: UploadmappedCalendars:" + logmessage);
                 oPbar.Visible = false;
                 ThisAddIn.AppSyncIsLocked = false;
@@ -325,7 +320,7 @@ namespace OutlookPlugin.Framework.UL
 
             // A free appointment is sent with status 2, unless the setting to also sync free
             // appointments is on, in which case it is sent with 0.
-            if ((int)a.BusyStatus == (int)OlBusyStatus.olFree)
+            if (a.BusyStatus == OlBusyStatus.olFree)
             {
                 System.Threading.Thread.Sleep(1);
                 syncstatus = ThisAddIn.reg_chkalsosynfreeapp == true ? "0" : "2";
@@ -460,8 +455,8 @@ namespace OutlookPlugin.Framework.UL
                 // changed occurrence has its own key.
                 if (a.RecurrenceState == OlRecurrenceState.olApptException)
                     externalid += "_" + recurrenceid;
-                NameValueCollection nvc = new NameValueCollection { {"appointmentid", appid},{"start",Convert.ToString(a.Start.ToString("yyyy-MM-dd HH:mm"))},{"end",Convert.ToString(a.End.ToString("yyyy-MM-dd HH:mm"))},
-                    { "startutc",Convert.ToString(a.StartUTC.ToString("yyyy-MM-dd HH:mm"))},{"endutc",Convert.ToString(a.EndUTC.ToString("yyyy-MM-dd HH:mm"))},
+                NameValueCollection nvc = new NameValueCollection { {"appointmentid", appid},{"start",a.Start.ToString("yyyy-MM-dd HH:mm")},{"end",a.End.ToString("yyyy-MM-dd HH:mm")},
+                    { "startutc",a.StartUTC.ToString("yyyy-MM-dd HH:mm")},{"endutc",a.EndUTC.ToString("yyyy-MM-dd HH:mm")},
                     {"appcalendarid", Convert.ToString(lanveRiaApp.CalendarID)}, {"synckey", ThisAddIn.reg_synctoken},
                     {"recurrencerule", Convert.ToString(recurrencerule)},{"recurrenceparentid", Convert.ToString(lanveRiaApp.ID)},{"recurrenceid", recurrenceid},
                     {"syncdirectionisfromet","0"},{"externalid",externalid},{"recurrencestate",Convert.ToString(a.RecurrenceState)}
@@ -488,7 +483,7 @@ namespace OutlookPlugin.Framework.UL
             }
             catch (System.Exception ex)
             {
-                string logmessage = (ThisAddIn.reg_advancedlogging.ToString().ToLower() == "true") ? "Message:" + ex.Message.ToString() + Environment.NewLine + "StackTrace:" + ex.StackTrace.ToString() + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message.ToString();
+                string logmessage = ThisAddIn.reg_advancedlogging ? "Message:" + ex.Message + Environment.NewLine + "StackTrace:" + ex.StackTrace + Environment.NewLine + "Exception:" + ex.ToString() : ex.Message;
                 Globals.ThisAddIn.Log.LogMessage(String.Format("ERROR: SetSyncKeysTransaction returns:{0}", logmessage));
                 return false;
             }
