@@ -253,12 +253,12 @@ namespace OutlookPlugin
         /// <returns></returns>
         public object Read(string keyName)
         {
-            using (RegistryKey sk1 = Registry.CurrentUser.OpenSubKey(subKey))
+            using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(subKey))
             {
-                if (sk1 == null)
+                if (registryKey == null)
                     return null;
                 else
-                    return sk1.GetValue(keyName.ToUpper());
+                    return registryKey.GetValue(keyName.ToUpper());
             }
         }
 
@@ -270,8 +270,8 @@ namespace OutlookPlugin
 
         public void Write(string keyName, string value)
         {
-            using (RegistryKey sk1 = Registry.CurrentUser.CreateSubKey(subKey))
-                sk1.SetValue(keyName.ToUpper(), value);
+            using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(subKey))
+                registryKey.SetValue(keyName.ToUpper(), value);
         }
 
         public string GetVersionFromServer(bool GetLastVersionOnly, bool OutputAsJson)

@@ -567,14 +567,14 @@ namespace OutlookPlugin.Framework.BL
                                     ret = ret + FormatICalDateTime(objExceptions.OriginalDate.ToUniversalTime()) + "Z,";
                                     ret = ret + FormatICalDateTime(objExceptions.OriginalDate) + "Z,";
                                     Globals.ThisAddIn.Log.LogMessage($"Exception from Reccurence for Date {objExceptions.OriginalDate} ");
-                                    string guid1 = "";
+                                    string seriesGuid = "";
                                     if (a.ItemProperties["GUID"] != null)
                                     {
-                                        guid1 = a.ItemProperties["GUID"].Value.ToString();
+                                        seriesGuid = a.ItemProperties["GUID"].Value.ToString();
                                     }
                                     else
                                     {
-                                        guid1 = a.GlobalAppointmentID;
+                                        seriesGuid = a.GlobalAppointmentID;
                                     }
                                     if (HasPreviousOccurenceOutOfRange)
                                     {
@@ -583,7 +583,7 @@ namespace OutlookPlugin.Framework.BL
                                     }
                                     else
                                     {
-                                        ExceptionFromOutlookTolanveRia(objExceptions.AppointmentItem, objExceptions.OriginalDate, guid1, CalId);
+                                        ExceptionFromOutlookTolanveRia(objExceptions.AppointmentItem, objExceptions.OriginalDate, seriesGuid, CalId);
                                     }
                                 }
                                 else
@@ -593,14 +593,14 @@ namespace OutlookPlugin.Framework.BL
                                     ret = ret + FormatICalDateTime(objExceptions.OriginalDate.Add(p.StartTime.TimeOfDay).ToUniversalTime()) + "Z,";
                                     ret = ret + FormatICalDateTime(objExceptions.OriginalDate.Add(p.StartTime.TimeOfDay)) + "Z,";
                                     Globals.ThisAddIn.Log.LogMessage($"Exception (DELETE) from Reccurence for Date {objExceptions.OriginalDate} ");
-                                    string guid1 = "";
+                                    string seriesGuid = "";
                                     if (a.ItemProperties["GUID"] != null)
                                     {
-                                        guid1 = a.ItemProperties["GUID"].Value.ToString();
+                                        seriesGuid = a.ItemProperties["GUID"].Value.ToString();
                                     }
                                     else
                                     {
-                                        guid1 = a.GlobalAppointmentID;
+                                        seriesGuid = a.GlobalAppointmentID;
                                     }
 
                                     ComObjectWrapper<AppointmentItem> managedObjectWrapper = a.WithComCleanup();
@@ -612,7 +612,7 @@ namespace OutlookPlugin.Framework.BL
                                     else
                                     {
                                         AppointmentItem app = managedObjectWrapper.Resource;
-                                        DeleteExceptionFromOutlookTolanveRia(app, objExceptions.OriginalDate.Add(p.StartTime.TimeOfDay), guid1, CalId);
+                                        DeleteExceptionFromOutlookTolanveRia(app, objExceptions.OriginalDate.Add(p.StartTime.TimeOfDay), seriesGuid, CalId);
                                     }
                                 }
                             }
@@ -1270,16 +1270,16 @@ namespace OutlookPlugin.Framework.BL
         /// </summary>
         private static AppointmentItem FindAppointmentByID(string guid, string calendarid)
         {
-            for (int index2 = 0; index2 < tbl.Rows.Count; index2++)
+            for (int row = 0; row < tbl.Rows.Count; row++)
             {
-                if (tbl.Rows[index2]["entryid"].ToString() != calendarid)
+                if (tbl.Rows[row]["entryid"].ToString() != calendarid)
                 {
                     continue;
                 }
-                MAPIFolder fol = GetMapiFolderBylanveRiaFolderId(tbl.Rows[index2]["entryid"].ToString());//Important is entry (CalendarId) not folderEntryId!!!
+                MAPIFolder fol = GetMapiFolderBylanveRiaFolderId(tbl.Rows[row]["entryid"].ToString());//Important is entry (CalendarId) not folderEntryId!!!
                 if (fol == null)
                 {
-                    Globals.ThisAddIn.Log.LogMessage(string.Format("Folder not found: {0} (FindAppointmenByID)", tbl.Rows[index2]["entryid"]));
+                    Globals.ThisAddIn.Log.LogMessage(string.Format("Folder not found: {0} (FindAppointmenByID)", tbl.Rows[row]["entryid"]));
                     return null;
                 }
                 AppointmentItem app = (AppointmentItem)fol.Items.Find("[GUID]='" + guid + "'");

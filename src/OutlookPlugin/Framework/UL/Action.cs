@@ -84,9 +84,9 @@ namespace OutlookPlugin.Framework.UL
                     tbl_.Rows[i]["entryid"].ToString();
                     string destcalendarcombo = tbl_.Rows[i]["destcalendarcombo"].ToString();
                     string olname = tbl_.Rows[i]["olcalname"].ToString();
-                    string enabled1 = tbl_.Rows[i]["enabled"].ToString();
+                    string enabled = tbl_.Rows[i]["enabled"].ToString();
                     // Rows that are disabled, or that have no target calendar, are skipped.
-                    if (enabled1 == "False" || enabled1 == "") continue;
+                    if (enabled == "False" || enabled == "") continue;
                     if (destcalendarcombo == "") continue;
                     int calid = Framework.BL.Common.GetcalenderIdByName(Result, destcalendarcombo);
 
