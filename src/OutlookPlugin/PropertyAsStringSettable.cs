@@ -13,8 +13,7 @@ namespace OutlookPlugin
             if (pd == null) { throw new NullReferenceException(); }
             // The property's type converter parses the string, for example "5" becoming 5 for an
             // int property; input the converter cannot parse throws.
-            var converted = pd.Converter.ConvertFrom(value);
-            pd.SetValue(self, converted);
+            pd.SetValue(self, pd.Converter.ConvertFrom(value));
         }
     }
 }

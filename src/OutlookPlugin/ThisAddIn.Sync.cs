@@ -528,14 +528,14 @@ namespace OutlookPlugin
                                                     body = ReplaceAppointmentPlaceholders(placeholder.Summary, Response.lanveRia[idx], "Summary_Body");
                                                     subject = ReplaceAppointmentPlaceholders(placeholder.Title, Response.lanveRia[idx], "Title_Subject");
 
-                                                    Framework.BL.Outlook_.AddAppointment(body, subject, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, false);
+                                                    Framework.BL.Outlook_.AddAppointment(body, subject, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus != "I", false);
                                                 }
                                                 else if (Response.lanveRia[idx].SyncStatus == "D")
                                                 {
                                                     Globals.ThisAddIn.Log.LogMessage(string.Format("Status {0} Add Properties Body and Subject for lanveRiaAppt.ExternalID ={1}", Response.lanveRia[idx].SyncStatus, Response.lanveRia[idx].ExternalID));
                                                     if (Convert.ToInt64(Response.lanveRia[idx].RecurrenceParentID) != 0)
                                                     {
-                                                        Framework.BL.Outlook_.AddAppointment(body, subject, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus == "I" ? false : true, true);
+                                                        Framework.BL.Outlook_.AddAppointment(body, subject, Response.lanveRia[idx], Response.lanveRia[idx].SyncStatus != "I", true);
                                                     }
                                                     else
                                                     {

@@ -41,7 +41,7 @@ namespace OutlookPlugin.Framework.BL
                 clsApp.recurrencerule = null;
                 clsApp.recurrenceparentid = null;
                 clsApp.recurrenceid = null;
-                clsApp.IsPrivate = (a.Sensitivity == OlSensitivity.olPrivate ? true : false);
+                clsApp.IsPrivate = a.Sensitivity == OlSensitivity.olPrivate;
                 clsApp.BusyStatus = a.BusyStatus;
                 // The GUID user property, written on sync from the server, takes precedence.
                 // Without it, the Outlook GlobalAppointmentID serves as the sync key.
