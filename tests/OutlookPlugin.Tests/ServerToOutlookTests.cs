@@ -61,9 +61,7 @@ namespace OutlookPlugin.Tests
             Service.Load();
             File.WriteAllText(SeedFile, seed);
             int start = LogText().Length;
-            AddIn.Write("intervaltimer", "0");
-            AddIn.InitRegistry();
-            AddIn.SyncServerToOutlook_Thread();
+            StartWorker();
             Wait(() => LogText().Substring(start).Contains("Placeholdrs returning null data"));
 
             // The service refuses the next cycle's requests, then accepts them again and has its placeholders back.

@@ -20,10 +20,8 @@ namespace OutlookPlugin.Tests
         public void QuitStopsTheWorkerAndTheFolderMonitors()
         {
             TestEnvironment.Configure();
-            TestEnvironment.AddIn.Write("intervaltimer", "0");
-            TestEnvironment.AddIn.InitRegistry();
             int start = TestEnvironment.LogText().Length;
-            TestEnvironment.AddIn.SyncServerToOutlook_Thread();
+            TestEnvironment.StartWorker();
             TestEnvironment.Wait(() => TestEnvironment.LogText().Substring(start).Contains("Wokeup after..."));
 
             TestEnvironment.Host.Execute("quit");

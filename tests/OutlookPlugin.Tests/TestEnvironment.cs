@@ -124,11 +124,17 @@ namespace OutlookPlugin.Tests
         /// <summary>Runs the add-in's sync worker, at an interval of 0 minutes, until done holds.</summary>
         public static void RunWorker(Func<bool> done)
         {
+            StartWorker();
+            Wait(done);
+            StopWorker();
+        }
+
+        /// <summary>Starts the add-in's sync worker at an interval of 0 minutes.</summary>
+        public static void StartWorker()
+        {
             AddIn.Write("intervaltimer", "0");
             AddIn.InitRegistry();
             AddIn.SyncServerToOutlook_Thread();
-            Wait(done);
-            StopWorker();
         }
 
         public static void StopWorker()
